@@ -46,7 +46,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
 
             // Runs for every action, including ActionPackageChanged, which has no dedicated
             // handler.
-            mainActivity.FindViewById<WindowsTaskBarLayout>(Resource.Id.windows_task_bar_layout).OnAppInstallOrUninstall();
+            mainActivity.FindViewById<WindowsTaskBarLayout>(Resource.Id.layout_winTaskBar).OnAppInstallOrUninstall();
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
             }
 
             desktopView = this.mainActivity.FindViewById<DesktopView>(Resource.Id.desktop_layout);
-            taskbarView = this.mainActivity.FindViewById<WindowsTaskBarLayout>(Resource.Id.Taskbar_layout);
+            taskbarView = this.mainActivity.FindViewById<WindowsTaskBarLayout>(Resource.Id.layout_winTaskBar);
             windowPegsTray = this.mainActivity.FindViewById<LinearLayout>(Resource.Id.pegs_container_layout);
 
             pegToWindowDictionary = new Dictionary<WindowPegControl, WindowsViewLayout>();

@@ -464,7 +464,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         {
             var desktopHeight = this.Height;
             var offset = GetCellsHeightOffset();
-            var taskbarHeight = mainActivity.FindViewById<WindowsTaskBarLayout>(Resource.Id.mainTaskBar).Height;
+            var taskbarHeight = mainActivity.FindViewById<WindowsTaskBarLayout>(Resource.Id.layout_winTaskBar).Height;
             return desktopHeight - taskbarHeight - offset;
         }
 

@@ -489,7 +489,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
         public override void OnClick(View v)
         {
             Utilities.UpdateDynamicViewsVisibility(mainActivity, true);
-            if (AppType == Utility.AppType.App || AppType == Utility.AppType.PinnedApp)
+            if (AppType == Utility.AppType.DesktopApp || AppType == Utility.AppType.PinnedApp)
             {
                 ((View)this).PlaySoundEffect(SoundEffects.Click);
                 base.OnClick(v);

@@ -1,0 +1,193 @@
+// Stand-in for Android.Widget's adapter views, adapters and filters: a ListView holds one child per adapter row
+// and rebuilds when its adapter's data changes (no recycling, no scrolling).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public interface IAdapter
+    {
+        int Count { get; }
+        Java.Lang.Object GetItem(int position);
+        long GetItemId(int position);
+        View GetView(int position, View convertView, ViewGroup parent);
+    }
+    public interface IListAdapter : IAdapter { }
+    public interface IFilterable { Filter Filter { get; } }
+
+    public abstract class AdapterView : ViewGroup
+    {
+        protected AdapterView(Context context) : base(context) { }
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        internal abstract IAdapter RawAdapter { get; }
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+        internal bool HasItemListeners => ItemClick != null || ItemLongClick != null;
+
+        internal bool PerformItemClick(View row)
+        {
+            int pos = IndexOfChild(row);
+            if (pos < 0 || ItemClick == null) return false;
+            ItemClick(this, new ItemClickEventArgs(this, row, pos, RawAdapter.GetItemId(pos)));
+            return true;
+        }
+
+        internal bool PerformItemLongClick(View row)
+        {
+            int pos = IndexOfChild(row);
+            if (pos < 0 || ItemLongClick == null) return false;
+            var a = new ItemLongClickEventArgs(true, this, row, pos, RawAdapter.GetItemId(pos));
+            ItemLongClick(this, a);
+            return a.Handled;
+        }
+
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+            public AdapterView Parent { get; }
+            public View View { get; }
+            public int Position { get; }
+            public long Id { get; }
+        }
+        public class ItemLongClickEventArgs : ItemClickEventArgs
+        {
+            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { Handled = handled; }
+            public bool Handled { get; set; }
+        }
+    }
+
+    public class ListView : AdapterView
+    {
+        IListAdapter adapter;
+        public ListView(Context context) : base(context) { }
+        public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        internal override IAdapter RawAdapter => adapter;
+        public IListAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                if (adapter is BaseAdapter old) old.Changed -= Rebuild;
+                adapter = value;
+                if (adapter is BaseAdapter b) b.Changed += Rebuild;
+                Rebuild();
+            }
+        }
+
+        internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
+
+        // One child per row, in order.
+        void Rebuild()
+        {
+            RemoveAllViews();
+            for (int i = 0; adapter != null && i < adapter.Count; i++) AddView(adapter.GetView(i, null, this));
+        }
+
+        internal override int WrapSize(bool horizontal) =>
+            horizontal ? base.WrapSize(true) : children.Where(c => c.Visibility != ViewStates.Gone).Sum(c => c.Size(false, true) + Margins(c, false));
+    }
+
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    {
+        internal event Action Changed;
+        public abstract int Count { get; }
+        public abstract Java.Lang.Object GetItem(int position);
+        public abstract long GetItemId(int position);
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+        public virtual void NotifyDataSetChanged() => Changed?.Invoke();
+    }
+
+    // A .NET value where Java.Lang.Object is asked for.
+    internal class Boxed : Java.Lang.Object
+    {
+        internal object Value;
+        internal static Java.Lang.Object Of(object o) => o as Java.Lang.Object ?? new Boxed { Value = o };
+        public override string ToString() => Value?.ToString();
+    }
+
+    public class ArrayAdapter : BaseAdapter, IFilterable
+    {
+        internal readonly List<object> items;
+        readonly int resource, textViewResourceId;
+        bool notifyOnChange = true;
+        Filter filter;
+
+        internal ArrayAdapter(Context context, int resource, int textViewResourceId, IEnumerable<object> objects)
+        {
+            Context = context; this.resource = resource; this.textViewResourceId = textViewResourceId;
+            items = objects?.ToList() ?? new List<object>();
+        }
+
+        public Context Context { get; }
+        public override int Count => items.Count;
+        public override Java.Lang.Object GetItem(int position) => Boxed.Of(items[position]);
+        public override long GetItemId(int position) => position;
+        public void SetNotifyOnChange(bool notifyOnChange) => this.notifyOnChange = notifyOnChange;
+        public override void NotifyDataSetChanged() { base.NotifyDataSetChanged(); notifyOnChange = true; }
+        internal void ItemsChanged() { if (notifyOnChange) NotifyDataSetChanged(); }
+        public void Clear() { items.Clear(); ItemsChanged(); }
+
+        // The row layout with the item's text in its TextView.
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            var view = convertView ?? LayoutInflater.From(Context).Inflate(resource, parent, false);
+            var text = textViewResourceId == 0 ? (TextView)view : view.FindViewById<TextView>(textViewResourceId);
+            text.Text = items[position]?.ToString();
+            return view;
+        }
+
+        // Items whose text, or one of its words, starts with the constraint.
+        public virtual Filter Filter => filter ??= new ArrayFilter(this);
+
+        class ArrayFilter : Filter
+        {
+            readonly ArrayAdapter adapter;
+            List<object> original;
+            public ArrayFilter(ArrayAdapter adapter) { this.adapter = adapter; }
+            protected override FilterResults PerformFiltering(Java.Lang.ICharSequence constraint)
+            {
+                original ??= adapter.items.ToList();
+                string c = constraint?.ToString().ToLowerInvariant() ?? "";
+                var list = original.Where(o => c.Length == 0 || (o?.ToString() ?? "").ToLowerInvariant().Split(' ').Prepend((o?.ToString() ?? "").ToLowerInvariant()).Any(w => w.StartsWith(c))).ToList();
+                return new FilterResults { Values = Boxed.Of(list), Count = list.Count };
+            }
+            protected override void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results)
+            {
+                adapter.items.Clear();
+                adapter.items.AddRange((List<object>)((Boxed)results.Values).Value);
+                adapter.NotifyDataSetChanged();
+            }
+        }
+    }
+
+    public class ArrayAdapter<T> : ArrayAdapter
+    {
+        public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, objects?.Cast<object>()) { }
+
+        public new T GetItem(int position) => (T)items[position];
+        public void AddAll(ICollection<T> collection) { items.AddRange(collection.Cast<object>()); ItemsChanged(); }
+    }
+
+    // Filtering runs at once: PerformFiltering, then PublishResults.
+    public abstract class Filter : Java.Lang.Object
+    {
+        protected abstract FilterResults PerformFiltering(Java.Lang.ICharSequence constraint);
+        protected abstract void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results);
+        public void InvokeFilter(Java.Lang.ICharSequence constraint) => PublishResults(constraint, PerformFiltering(constraint));
+        public void InvokeFilter(string constraint) => InvokeFilter(constraint == null ? null : new Java.Lang.String(constraint));
+
+        public class FilterResults : Java.Lang.Object
+        {
+            public Java.Lang.Object Values { get; set; }
+            public int Count { get; set; }
+        }
+    }
+}
