@@ -11,6 +11,8 @@ namespace Android.OS
     {
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         public static long UptimeMillis() => clock.ElapsedMilliseconds;
+        // Due times round up, so a callback never runs before its delay has really passed.
+        internal static long DueIn(long delayMillis) => (long)Math.Ceiling(clock.Elapsed.TotalMilliseconds) + Math.Max(0, delayMillis);
     }
 
     // A queue of (due time, callback) served by one thread: the device thread for the main looper
@@ -43,7 +45,7 @@ namespace Android.OS
             lock (sync)
             {
                 if (quit) return;
-                var e = new Entry { Due = SystemClock.UptimeMillis() + Math.Max(0, delayMillis), Seq = seq++, Owner = owner, Key = key, Run = run };
+                var e = new Entry { Due = SystemClock.DueIn(delayMillis), Seq = seq++, Owner = owner, Key = key, Run = run };
                 int i = queue.Count;
                 while (i > 0 && queue[i - 1].Due > e.Due) i--;
                 queue.Insert(i, e);

@@ -80,19 +80,21 @@ namespace StandIn
             return sb.Append(' ').Append((int)v.X).Append(',').Append((int)v.Y).Append(' ').Append(v.Width).Append('x').Append(v.Height).ToString();
         }
 
-        static IEnumerable<View> Shown(View v)
+        // Tree order, or with topmostFirst the order a finger meets them: later children lie on top.
+        static IEnumerable<View> Shown(View v, bool topmostFirst)
         {
             if (v.Visibility != ViewStates.Visible) yield break;
-            yield return v;
+            if (!topmostFirst) yield return v;
             if (v is ViewGroup g)
-                foreach (var c in g.ShownChildren())
-                    foreach (var d in Shown(c)) yield return d;
+                foreach (var c in topmostFirst ? g.ShownChildren().Reverse() : g.ShownChildren())
+                    foreach (var d in Shown(c, topmostFirst)) yield return d;
+            if (topmostFirst) yield return v;
         }
 
         // "idname", or "text:VALUE" taken up to the nearest ancestor that listens to input; open popups first.
         public static View FindTarget(string target)
         {
-            var shown = Roots().SelectMany(Shown);
+            var shown = Roots().SelectMany(r => Shown(r, true));
             if (target.StartsWith("text:"))
             {
                 string text = target.Substring(5);
@@ -151,7 +153,7 @@ namespace StandIn
         public static void Touch(View v, int x1, int y1, int x2, int y2) => Stroke(v, x1, y1, x2, y2, 0);
 
         static T Find<T>(View v) where T : View =>
-            Shown(v).OfType<T>().FirstOrDefault() ?? throw new InvalidOperationException($"{v.GetType().Name} is no {typeof(T).Name}");
+            Shown(v, false).OfType<T>().FirstOrDefault() ?? throw new InvalidOperationException($"{v.GetType().Name} is no {typeof(T).Name}");
 
         public static void Type(View v, string text, bool submit) => Find<SearchView>(v).SetQuery(text, submit);
 

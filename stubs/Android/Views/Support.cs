@@ -127,8 +127,9 @@ namespace Android.Support.V4.View
             AddView(current, new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent));
         }
 
+        // Plain stand-in: the current item's title, asked of the adapter even before it has a page.
         internal void Update(ViewPager pager) =>
-            current.Text = pager.Adapter == null || pager.Adapter.Count == 0 ? "" : pager.Adapter.GetPageTitle(pager.CurrentItem) ?? "";
+            current.Text = pager.Adapter == null ? "" : pager.Adapter.GetPageTitle(pager.CurrentItem) ?? "";
     }
 
     public class PagerTabStrip : PagerTitleStrip
