@@ -315,6 +315,7 @@ namespace StandIn
             var type = AppTypes().FirstOrDefault(t => typeof(Service).IsAssignableFrom(t) && !t.IsAbstract && (t.Name == className || t.FullName == className))
                 ?? throw new InvalidOperationException("no service " + className);
             App.StartService(new Intent(App, type));
+            Print("service: " + type.Name);
         }
 
         // One instance per class: OnCreate the first time, then OnStartCommand (both on the main looper).

@@ -98,13 +98,18 @@ namespace StandIn
             if (target.StartsWith("text:"))
             {
                 string text = target.Substring(5);
-                var v = shown.FirstOrDefault(x => x is TextView t && t.Text == text);
-                for (var a = v; a != null; a = a.Parent as View)
-                    if (a.ListensToInput) return a;
-                return v;
+                return Listener(shown.FirstOrDefault(x => x is TextView t && t.Text == text));
             }
             int id = ResourceTable.IdOf("id", target);
             return id == 0 ? null : shown.FirstOrDefault(x => x.Id == id);
+        }
+
+        // A finger on a view that listens to nothing reaches its nearest ancestor that does.
+        static View Listener(View v)
+        {
+            for (var a = v; a != null; a = a.Parent as View)
+                if (a.ListensToInput) return a;
+            return v;
         }
 
         static (float x, float y) Centre(View v)
@@ -129,6 +134,7 @@ namespace StandIn
 
         public static void Tap(View v)
         {
+            v = Listener(v);
             if (!v.HasTouchListener) { v.PerformClick(); return; }
             var (x, y) = Centre(v);
             Send(v, MotionEventActions.Down, x, y);
@@ -137,6 +143,7 @@ namespace StandIn
 
         public static void LongTap(View v)
         {
+            v = Listener(v);
             if (!v.HasTouchListener) { v.PerformLongClick(); return; }
             var (x, y) = Centre(v);
             Send(v, MotionEventActions.Down, x, y);
@@ -146,11 +153,12 @@ namespace StandIn
 
         public static void Drag(View v, int dx, int dy)
         {
+            v = Listener(v);
             var (x, y) = Centre(v);
             Stroke(v, x, y, x + dx, y + dy, 800);
         }
 
-        public static void Touch(View v, int x1, int y1, int x2, int y2) => Stroke(v, x1, y1, x2, y2, 0);
+        public static void Touch(View v, int x1, int y1, int x2, int y2) => Stroke(Listener(v), x1, y1, x2, y2, 0);
 
         static T Find<T>(View v) where T : View =>
             Shown(v, false).OfType<T>().FirstOrDefault() ?? throw new InvalidOperationException($"{v.GetType().Name} is no {typeof(T).Name}");
