@@ -11,8 +11,9 @@ namespace Android.OS
     {
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         public static long UptimeMillis() => clock.ElapsedMilliseconds;
-        // Due times round up, so a callback never runs before its delay has really passed.
-        internal static long DueIn(long delayMillis) => (long)Math.Ceiling(clock.Elapsed.TotalMilliseconds) + Math.Max(0, delayMillis);
+        // Due times round up, so a callback never runs before its delay has really passed; a plain
+        // post (no delay) is due at once.
+        internal static long DueIn(long delayMillis) => delayMillis <= 0 ? clock.ElapsedMilliseconds : (long)Math.Ceiling(clock.Elapsed.TotalMilliseconds) + delayMillis;
     }
 
     // A queue of (due time, callback) served by one thread: the device thread for the main looper

@@ -160,8 +160,13 @@ namespace StandIn
 
         public static void Touch(View v, int x1, int y1, int x2, int y2) => Stroke(Listener(v), x1, y1, x2, y2, 0);
 
-        static T Find<T>(View v) where T : View =>
-            Shown(v, false).OfType<T>().FirstOrDefault() ?? throw new InvalidOperationException($"{v.GetType().Name} is no {typeof(T).Name}");
+        // The target itself, or the nearest one in its subtree or its ancestors' (a SeekBar beside its label).
+        static T Find<T>(View v) where T : View
+        {
+            for (var a = v; a != null; a = a.Parent as View)
+                if (Shown(a, false).OfType<T>().FirstOrDefault() is T found) return found;
+            throw new InvalidOperationException($"{v.GetType().Name} is no {typeof(T).Name}");
+        }
 
         public static void Type(View v, string text, bool submit) => Find<SearchView>(v).SetQuery(text, submit);
 
