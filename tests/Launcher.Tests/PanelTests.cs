@@ -1,0 +1,137 @@
+using Xunit;
+using static Launcher.Tests.DeviceRun;
+
+namespace Launcher.Tests
+{
+    /// <summary>Jobs 8-15: the tray panels, their permission flows and the data behind them.</summary>
+    public class PanelTests
+    {
+        [Fact]
+        public void BatteryPanelShowsChargeStateAndBrightnessAndRefreshesEveryTenSeconds()
+        {
+            string output = Run("tap battery_button\ndump batteryViewLayout\ntap powerSaverButton\ntap brightnessButton\n"
+                + "broadcast android.intent.action.ACTION_POWER_DISCONNECTED\nwait 10500\ndump batteryViewLayout\ntap battery_button\ndump");
+            string[] dumps = output.Split("BatteryViewLayout #batteryViewLayout");
+
+            Assert.Contains("#batteryPercent \"87%\"", dumps[1]);
+            Assert.Contains("#chargingStatus \"Plugged in, charging\"", dumps[1]);
+            Assert.Contains("#batteryPercentIcon \"{mdi_battery_charging_80 #FFFFFF}\"", dumps[1]);
+            Assert.Contains("#buttonText \"50%\"", dumps[1]);
+            Assert.Contains("#powerSaverButton bg=#FF3A3A3A", dumps[1]);
+            Assert.Contains("activity: android.settings.BATTERY_SAVER_SETTINGS", output);
+            Assert.Contains("activity: android.settings.DISPLAY_SETTINGS", output);
+            Assert.Contains("#chargingStatus \"Not charging\"", dumps[2]);
+            Assert.Equal(3, dumps.Length);
+
+            output = Run("tap battery_button\ndump batteryViewLayout", profile: Profile(p => p.Replace("\"powerSaver\": false", "\"powerSaver\": true")));
+            Assert.Contains("#powerSaverButton bg=#FF0078D7", output);
+            Assert.Contains("#powerSaverIcon", output);
+        }
+
+        [Fact]
+        public void CellPanelAsksForLocationThenShowsCarrierAndTheRegisteredCell()
+        {
+            string output = Run("tap network_info_button\ndump\ngrant 103\ndump cellInfoViewLayout\ntap cellinfoview_button_signalstrength");
+
+            Assert.Contains("permissions 103: android.permission.ACCESS_COARSE_LOCATION android.permission.ACCESS_FINE_LOCATION", output);
+            // Hidden until the grant: only the dump after it holds the panel.
+            Assert.Single(Lines(output, "#cellInfoViewLayout"));
+            Assert.Contains("#cellinfoview_textview_carrier \"Carrier Lte\"", output);
+            Assert.Contains("#buttonText \"30 asu, -90 dBm\"", output);
+            Assert.Contains("activity: android.settings.AIRPLANE_MODE_SETTINGS", output);
+
+            output = Run("tap network_info_button\ngrant 103\ndump cellInfoViewLayout", profile: Profile(p => p.Replace("\"airplaneMode\": false", "\"airplaneMode\": true")));
+            Assert.Contains("#cellinfoview_button_signalstrength bg=#FF0078D7", output);
+            Assert.Contains("{md_airplanemode_active #FFFFFF}", output);
+            Assert.Contains("\"Airplane mode on\"", output);
+        }
+
+        [Fact]
+        public void PermissionAnswersReopenOnlyThePanelThatAsked()
+        {
+            string output = Run("tap location_button\ndeny 101\ndump\ngrant 0\ndump\ntap network_info_button\ngrant 103\ndump");
+            string[] dumps = output.Split("FrameLayout 0,0");
+
+            Assert.DoesNotContain("ViewLayout #", dumps[1]);
+            Assert.DoesNotContain("ViewLayout #", dumps[2]);
+            Assert.Contains("CellInfoViewLayout #cellInfoViewLayout", dumps[3]);
+            Assert.DoesNotContain("#locationViewLayout", dumps[3]);
+        }
+
+        [Fact]
+        public void WifiPanelListsTheScannedNetworksAndMarksTheConnectedOne()
+        {
+            string output = Run("tap wifi_button\ndump\ngrant 102\ndump wifiview");
+
+            Assert.Contains("permissions 102: ", output);
+            Assert.Contains("#wifiCurrentNetwork \"Connected to HomeNet\"", output);
+            Assert.Contains("\"Good signal, secured (WPA), connected\"", output);
+            Assert.Contains("\"Medium signal, open\"", output);
+            Assert.Contains("\"Weak signal, secured (WEP)\"", output);
+        }
+
+        [Fact]
+        public void WifiSignalLevelsAndCapabilitiesMapToStrengthAndSecurity()
+        {
+            string networks = "[{\"ssid\":\"A\",\"capabilities\":\"[WPA3-SAE]\",\"level\":-60},{\"ssid\":\"B\",\"capabilities\":\"[WPA2-EAP-CCMP]\",\"level\":-61},"
+                + "{\"ssid\":\"C\",\"capabilities\":\"\",\"level\":-75},{\"ssid\":\"D\",\"capabilities\":\"[WEP]\",\"level\":-90},{\"ssid\":\"E\",\"capabilities\":\"[ESS]\",\"level\":-91}]";
+            string output = Run("tap wifi_button\ngrant 102\ndump wifiNetworksContainer",
+                profile: Profile(p => System.Text.RegularExpressions.Regex.Replace(p, "\"networks\": \\[.*?\n    \\]", "\"networks\": " + networks,
+                    System.Text.RegularExpressions.RegexOptions.Singleline)));
+
+            Assert.Equal(new[] { "Good signal, secured (WPA)", "Medium signal, secured (WPA)", "Medium signal, open", "Weak signal, secured (WEP)", "No signal, open" },
+                System.Array.ConvertAll(Lines(output, "signal,"), l => l.Split('"')[1]));
+        }
+
+        [Fact]
+        public void VolumePanelSetsStreamVolumesAndSendsRingerChangesWithoutPolicyAccessToSettings()
+        {
+            string policy = Profile(p => p.Replace("\"notificationPolicyAccess\": false", "\"notificationPolicyAccess\": true"));
+            string output = Run("tap volume_button\ngrant 106\ngrant 105\nseek text:Ringer 2\nseek text:Media 9\n"
+                + "tap volume_button\ntap volume_button\ndump volumeControlsContainer", profile: policy);
+            Assert.Contains("permissions 106: ", output);
+            Assert.Contains("permissions 105: android.permission.ACCESS_NOTIFICATION_POLICY", output);
+            Assert.Equal(new[] { "Ringer", "Voice call", "Media", "Notifications", "System" }, System.Array.ConvertAll(Lines(output, "#volumeLabel"), l => l.Split('"')[1]));
+            Assert.Equal(new[] { "2/7", "3/5", "9/15", "4/7", "3/7" }, System.Array.ConvertAll(Lines(output, "#volumeBar"), l => l.Split('=')[1].Split(' ')[0]));
+
+            output = Run("tap volume_button\ngrant 106\ngrant 105\nseek text:Notifications 1\ntap volume_button\ntap volume_button\ndump volumeControlsContainer");
+            Assert.Contains("activity: android.settings.NOTIFICATION_POLICY_ACCESS_SETTINGS", output);
+            Assert.Equal("4/7", Lines(output, "#volumeBar")[3].Split('=')[1].Split(' ')[0]);
+
+            // Without a registered cell there is no media or voice call stream.
+            output = Run("tap volume_button\ngrant 106\ngrant 105\ndump volumeControlsContainer", profile: Profile(p => p.Replace("\"registered\": true", "\"registered\": false")));
+            Assert.Equal(new[] { "Ringer", "Notifications", "System" }, System.Array.ConvertAll(Lines(output, "#volumeLabel"), l => l.Split('"')[1]));
+        }
+
+        [Fact]
+        public void LocationPanelAsksForLocationThenShowsTheCoordinates()
+        {
+            string output = Run("tap location_button\ngrant 101\ndump locationViewLayout");
+
+            Assert.Contains("permissions 101: ", output);
+            Assert.Contains("#locationLatitude \"Latitude: 52.52\"", output);
+            Assert.Contains("#locationLongitude \"Longitude: 13.405\"", output);
+        }
+
+        [Fact]
+        public void LanguagesNotificationsAndAboutPanelsShowTheirDataAndSettings()
+        {
+            string output = Run("tap languages_button\ndump supportedLanguages\ntap languagesSettings\ntap notifications_button\n"
+                + "dump notificationViewLayout\ntap notificationListner\ntap appsSettings\ntap start_button\ntap about_button\ndump aboutPageView");
+
+            string[] languages = System.Array.ConvertAll(Lines(output.Split("NotificationViewLayout")[0], "TextView \""), l => l.Split('"')[1]);
+            Assert.Equal(8, languages.Length);
+            Assert.Equal(languages, System.Linq.Enumerable.OrderBy(languages, l => l, System.StringComparer.CurrentCulture));
+            Assert.Contains("activity: android.settings.LOCALE_SETTINGS", output);
+            Assert.Contains("#notificationListner bg=#FF0078D7", output);
+            Assert.Contains("{mdi_bell #FFFFFF}", output);
+            Assert.Contains("activity: android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS", output);
+            Assert.Contains("activity: android.settings.APPLICATION_SETTINGS", output);
+            Assert.Contains("#launcherVersion \"Version 1.0.0\"", output);
+
+            output = Run("tap notifications_button\ndump notificationViewLayout", profile: Profile(p => p.Replace("\"notificationListenerEnabled\": true", "\"notificationListenerEnabled\": false")));
+            Assert.Contains("#notificationListner bg=#FF3A3A3A", output);
+            Assert.Contains("{mdi_bell_off #FFFFFF}", output);
+        }
+    }
+}
