@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
@@ -18,24 +20,31 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
     public class WindowsTaskBarLayout : LinearLayout
     {
         /// <summary>
-        /// Every button that OnButtonClick dispatches, in the taskbar or the start panel.
+        /// The panel that each panel button toggles, in the taskbar or the start panel.
         /// </summary>
-        private static readonly int[] ButtonIds =
+        private static readonly Dictionary<int, int> PanelOfButton = new Dictionary<int, int>
         {
-            Resource.Id.start_button,
-            Resource.Id.search_button,
-            Resource.Id.network_info_button,
-            Resource.Id.wifi_button,
-            Resource.Id.volume_button,
-            Resource.Id.location_button,
-            Resource.Id.battery_button,
-            Resource.Id.languages_button,
-            Resource.Id.notifications_button,
+            { Resource.Id.start_button, Resource.Id.startViewLayout },
+            { Resource.Id.search_button, Resource.Id.searchViewLayout },
+            { Resource.Id.network_info_button, Resource.Id.cellInfoViewLayout },
+            { Resource.Id.wifi_button, Resource.Id.wifiview },
+            { Resource.Id.volume_button, Resource.Id.volumeViewLayout },
+            { Resource.Id.location_button, Resource.Id.locationViewLayout },
+            { Resource.Id.battery_button, Resource.Id.batteryViewLayout },
+            { Resource.Id.languages_button, Resource.Id.languagesViewLayout },
+            { Resource.Id.notifications_button, Resource.Id.notificationViewLayout },
+            { Resource.Id.about_button, Resource.Id.aboutPageView }
+        };
+
+        /// <summary>
+        /// Every button that OnButtonClick dispatches.
+        /// </summary>
+        private static readonly IEnumerable<int> ButtonIds = PanelOfButton.Keys.Concat(new[]
+        {
             Resource.Id.personalize_button,
             Resource.Id.help_button,
-            Resource.Id.about_button,
             Resource.Id.add_widget_button
-        };
+        });
 
         private MainActivity mainActivity;
         private LinearLayout systemTray;
@@ -125,38 +134,15 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         {
             int id = viewId ?? view?.Id ?? View.NoId;
             var visibility = view == null ? ViewVisibilityEnum.Visible : ViewVisibilityEnum.Toggle;
+            if (PanelOfButton.TryGetValue(id, out int panelId))
+            {
+                var panel = mainActivity.FindViewById<DynamicViewLayoutBase>(panelId);
+                Utilities.UpdateDynamicViewsVisibility(mainActivity, true, panel, visibility);
+                return;
+            }
+
             switch (id)
             {
-                case Resource.Id.start_button:
-                    TogglePanel(mainActivity, Resource.Id.startViewLayout, visibility);
-                    break;
-                case Resource.Id.search_button:
-                    TogglePanel(mainActivity, Resource.Id.searchViewLayout, visibility);
-                    break;
-                case Resource.Id.network_info_button:
-                    TogglePanel(mainActivity, Resource.Id.cellInfoViewLayout, visibility);
-                    break;
-                case Resource.Id.wifi_button:
-                    TogglePanel(mainActivity, Resource.Id.wifiview, visibility);
-                    break;
-                case Resource.Id.volume_button:
-                    TogglePanel(mainActivity, Resource.Id.volumeViewLayout, visibility);
-                    break;
-                case Resource.Id.location_button:
-                    TogglePanel(mainActivity, Resource.Id.locationViewLayout, visibility);
-                    break;
-                case Resource.Id.battery_button:
-                    TogglePanel(mainActivity, Resource.Id.batteryViewLayout, visibility);
-                    break;
-                case Resource.Id.languages_button:
-                    TogglePanel(mainActivity, Resource.Id.languagesViewLayout, visibility);
-                    break;
-                case Resource.Id.notifications_button:
-                    TogglePanel(mainActivity, Resource.Id.notificationViewLayout, visibility);
-                    break;
-                case Resource.Id.about_button:
-                    TogglePanel(mainActivity, Resource.Id.aboutPageView, visibility);
-                    break;
                 case Resource.Id.personalize_button:
                     await mainActivity.WindowsManager.CreateNewWindowAsync(WindowsManager.PersonalizeWindow);
                     break;
@@ -168,12 +154,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
                     mainActivity.AppService.PickWidget();
                     break;
             }
-        }
-
-        private static void TogglePanel(MainActivity mainActivity, int panelId, ViewVisibilityEnum visibility)
-        {
-            var panel = mainActivity.FindViewById<DynamicViewLayoutBase>(panelId);
-            Utilities.UpdateDynamicViewsVisibility(mainActivity, true, panel, visibility);
         }
     }
 }
