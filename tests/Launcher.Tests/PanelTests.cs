@@ -114,24 +114,34 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void LanguagesNotificationsAndAboutPanelsShowTheirDataAndSettings()
+        public void LanguagesPanelListsTheLanguagesSortedAndOpensTheLocaleSettings()
         {
-            string output = Run("tap languages_button\ndump supportedLanguages\ntap languagesSettings\ntap notifications_button\n"
-                + "dump notificationViewLayout\ntap notificationListner\ntap appsSettings\ntap start_button\ntap about_button\ndump aboutPageView");
+            string output = Run("tap languages_button\ndump supportedLanguages\ntap languagesSettings");
 
-            string[] languages = System.Array.ConvertAll(Lines(output.Split("NotificationViewLayout")[0], "TextView \""), l => l.Split('"')[1]);
+            string[] languages = System.Array.ConvertAll(Lines(output, "TextView \""), l => l.Split('"')[1]);
             Assert.Equal(8, languages.Length);
             Assert.Equal(languages, System.Linq.Enumerable.OrderBy(languages, l => l, System.StringComparer.CurrentCulture));
             Assert.Contains("activity: android.settings.LOCALE_SETTINGS", output);
+        }
+
+        [Fact]
+        public void NotificationsPanelShowsWhetherTheListenerIsEnabledAndOpensBothSettings()
+        {
+            string output = Run("tap notifications_button\ndump notificationViewLayout\ntap notificationListner\ntap appsSettings");
             Assert.Contains("#notificationListner bg=#FF0078D7", output);
             Assert.Contains("{mdi_bell #FFFFFF}", output);
             Assert.Contains("activity: android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS", output);
             Assert.Contains("activity: android.settings.APPLICATION_SETTINGS", output);
-            Assert.Contains("#launcherVersion \"Version 1.0.0\"", output);
 
             output = Run("tap notifications_button\ndump notificationViewLayout", profile: Profile(p => p.Replace("\"notificationListenerEnabled\": true", "\"notificationListenerEnabled\": false")));
             Assert.Contains("#notificationListner bg=#FF3A3A3A", output);
             Assert.Contains("{mdi_bell_off #FFFFFF}", output);
+        }
+
+        [Fact]
+        public void AboutPanelShowsTheManifestVersion()
+        {
+            Assert.Contains("#launcherVersion \"Version 1.0.0\"", Run("tap start_button\ntap about_button\ndump aboutPageView"));
         }
     }
 }

@@ -159,13 +159,19 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void HomeHidesPanelsAndMinimizesWindowsKeepingTheirPegs()
+        public void HomeHidesPanelsAndMinimizesWindowsAndADoublePressGoesToPageOne()
         {
-            string output = Run(OpenPersonalize + "tap start_button\nhome\ndump layout_main");
+            // Adding Gmail again shows its page, Desktop 2.
+            string output = Run(Add("Chrome") + Add("Gmail") + "wait 1500\nlongtap text:Gmail\ntap IncrementDesktop\n" + Add("Gmail")
+                + OpenPersonalize + "tap start_button\nhome\ndump layout_main\nwait 1500\nhome\ndump pagerTabStrip\nhome\ndump pagerTabStrip");
+            string main = output.Split("\nPagerTabStrip #pagerTabStrip")[0];
 
-            Assert.DoesNotContain("ViewLayout #", output);
-            Assert.Empty(Windows(output));
-            Assert.Single(Lines(output, "WindowPegControl"));
+            Assert.Contains("\"Desktop 2\"", main);
+            Assert.DoesNotContain("ViewLayout #", main);
+            Assert.Empty(Windows(main));
+            Assert.Single(Lines(main, "WindowPegControl"));
+            // Two presses 1.5 s apart stay on page 2; two within 1.4 s go to page 1.
+            Assert.Equal(new[] { "Desktop 2", "Desktop 2", "Desktop 1" }, Lines(output, "TextView \"Desktop").Select(l => l.Split('"')[1]));
         }
 
         [Fact]

@@ -15,18 +15,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Data.App
     /// The launcher's view of the installed apps: the launchable apps from the PackageManager,
     /// the desktop and pinned apps kept in LocalStorageService, the freshly installed apps (in
     /// memory) and the notification badges.
-    ///
-    /// Members:
-    ///   LoadApps(), GetAllInstalledApps(), GetDesktopApps(), GetPinnedApps(), GetFreshlyInstalledApps()
-    ///   LaunchApp(string packageName), RequestUninstall(string packageName)
-    ///   AddAppToDesktop(App app), AddWidgetToDesktop(int appWidgetId), PickWidget()
-    ///   AddDesktopAppToLocalStorage(DesktopApp), UpdateDesktopAppLocationToLocalStorage(pkg, x, y, spanX, spanY, desktopId)
-    ///   RemoveAppFromDesktopView(string packageName)
-    ///   IsAppPinned(string packageName), PinApp(App app), UnpinApp(string packageName)
-    ///   AppInstalled(string packageName), AppUnstalled(string packageName), UpdateAppBadgeInfo(string packageName)
-    ///   events DesktopAppAdded, BadgeInfoUpdated, AppPinned, FreshAppAdded (AppEventArgs);
-    ///   DesktopAppRemoved, RequestToHighlightDesktopApp, AppUnpinned, FreshAppRemoved (AppPackageEventArgs);
-    ///   AppsRemovedOrAdded (EventArgs)
     /// </summary>
     public class AppService
     {
