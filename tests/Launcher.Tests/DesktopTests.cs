@@ -133,9 +133,11 @@ namespace Launcher.Tests
             Assert.Contains("PinnedAppControl", dumps[1]);
             Assert.DoesNotContain("PinnedAppControl", dumps[2]);
 
-            output = Run(OpenPersonalize + "check lockPinningAppsSwitch on\ntap window_close\n"
-                + "tap start_button\nlongtap text:Camera\ntap pinAppToTaskbar\ndump pinnedAppsContainer");
-            Assert.DoesNotContain("PinnedAppControl", output);
+            // Locked: Chrome cannot be pinned, nor Camera unpinned.
+            output = Run("tap start_button\nlongtap text:Camera\ntap pinAppToTaskbar\ntap personalize_button\ncheck lockPinningAppsSwitch on\ntap window_close\n"
+                + "tap start_button\nlongtap text:Chrome\ntap pinAppToTaskbar\nlongtap appIcon\ntap menu_unPinApp\ndump pinnedAppsContainer");
+            Assert.Single(Lines(output, "PinnedAppControl"));
+            Assert.DoesNotContain("error", output);
         }
 
         internal const string OpenPersonalize = "tap start_button\ntap personalize_button\n";

@@ -32,6 +32,8 @@ namespace Launcher.Tests
             process.StandardInput.Close();
             string output = process.StandardOutput.ReadToEnd();
             if (!process.WaitForExit(120000)) { process.Kill(); throw new TimeoutException(output); }
+            // A command the device could not do (an unknown target, an app exception) fails the test.
+            Xunit.Assert.DoesNotContain("error:", output);
             return output + error.Result;
         }
 

@@ -49,13 +49,15 @@ namespace Launcher.Tests
         [Fact]
         public void PermissionAnswersReopenOnlyThePanelThatAsked()
         {
-            string output = Run("tap location_button\ndeny 101\ndump\ngrant 0\ndump\ntap network_info_button\ngrant 103\ndump");
+            // The start-up request (0) grants location to every panel but opens none.
+            string output = Run("tap location_button\ndeny 101\ndump\ngrant 0\ndump\ntap network_info_button\ndump");
             string[] dumps = output.Split("FrameLayout 0,0");
 
             Assert.DoesNotContain("ViewLayout #", dumps[1]);
             Assert.DoesNotContain("ViewLayout #", dumps[2]);
             Assert.Contains("CellInfoViewLayout #cellInfoViewLayout", dumps[3]);
             Assert.DoesNotContain("#locationViewLayout", dumps[3]);
+            Assert.DoesNotContain("permissions 103", output);
         }
 
         [Fact]

@@ -137,7 +137,8 @@ namespace Launcher.Tests
         {
             string data = NewDataDir();
             string output = Run("tap start_button\ntap add_widget_button\nresult 2001 ok\ndump viewPager\ntap text:{ion_more #FFFFFF}\n"
-                + "tap MenuItemIncrementX\ntap text:{ion_more #FFFFFF}\ntap Move\ndump viewPager", data);
+                + "tap MenuItemIncrementX\ntap text:{ion_more #FFFFFF}\ntap Move\ndump viewPager\n"
+                + "touch text:{ion_more #FFFFFF} 100 100 100 100\ndump viewPager", data);
             string[] dumps = output.Split("LauncherViewPager");
 
             Assert.Contains("activity: android.appwidget.action.APPWIDGET_PICK", output);
@@ -145,7 +146,9 @@ namespace Launcher.Tests
             Assert.Contains("LauncherAppWidgetHostView", dumps[1]);
             Assert.Contains("\"Clock\"", dumps[1]);
             Assert.Matches("DesktopAppControl .*0,0 810x672", dumps[2]);
+            // Move hides the widget's content until the next touch up.
             Assert.DoesNotContain("LauncherAppWidgetHostView", dumps[2]);
+            Assert.Contains("LauncherAppWidgetHostView", dumps[3]);
 
             output = Run("dump viewPager\ntap text:{ion_more #FFFFFF}\ntap MenuItemIncrementX\ntap text:{ion_more #FFFFFF}\n"
                 + "tap MenuItemIncrementX\ndump\ntap RemoveContextMenuItem\ndump viewPager", data);

@@ -158,7 +158,13 @@ namespace StandIn
             Stroke(v, x, y, x + dx, y + dy, 800);
         }
 
-        public static void Touch(View v, int x1, int y1, int x2, int y2) => Stroke(Listener(v), x1, y1, x2, y2, 0);
+        // The target's touch listener: its own or its nearest ancestor's.
+        public static void Touch(View v, int x1, int y1, int x2, int y2)
+        {
+            var a = v;
+            while (a != null && !a.HasTouchListener) a = a.Parent as View;
+            Stroke(a ?? v, x1, y1, x2, y2, 0);
+        }
 
         // The target itself, or the nearest one in its subtree or its ancestors' (a SeekBar beside its label).
         static T Find<T>(View v) where T : View
