@@ -126,17 +126,12 @@ namespace Com.TalmeRex.Launcher.Windows10.Utility
         }
 
         /// <summary>
-        /// Runs the async handler on each click of the view. A null buttonId is given as the
-        /// view's own id, so one dispatcher can tell its buttons apart.
+        /// Runs the async handler on each click of the view.
         /// </summary>
         public static void ConfigureAsyncButtonHandlers(this View view, MainActivity mainActivity, int? buttonId,
             Func<MainActivity, View, int?, Task> handler)
         {
-            view.Click += async (sender, e) =>
-            {
-                int? id = buttonId ?? (view.Id != View.NoId ? view.Id : (int?)null);
-                await handler(mainActivity, view, id);
-            };
+            view.Click += async (sender, e) => await handler(mainActivity, view, buttonId);
         }
 
         /// <summary>
@@ -148,11 +143,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Utility
             ViewVisibilityEnum visibility = ViewVisibilityEnum.Toggle)
         {
             var mainLayout = mainActivity.FindViewById<MainLayout>(Resource.Id.layout_main);
-            if (mainLayout == null)
-            {
-                return;
-            }
-
             var panel = view as DynamicViewLayoutBase;
             if (hideOthers)
             {

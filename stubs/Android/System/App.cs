@@ -8,9 +8,9 @@ using Android.OS;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
-    public enum StartCommandResult { StickyCompatibility = 0, Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
-    [Flags] public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
+    public enum Result { Canceled = 0, Ok = -1 }
+    public enum StartCommandResult { Sticky = 1, NotSticky = 2 }
+    [Flags] public enum StartCommandFlags { }
 
     public partial class Activity : Android.Views.ContextThemeWrapper
     {
@@ -56,19 +56,17 @@ namespace Android.App
     // Each start request's intent goes to the service's own worker thread, one at a time.
     public abstract class IntentService : Service
     {
-        private readonly string name;
         private HandlerThread worker;
         private Handler handler;
 
-        protected IntentService() : this("IntentService") { }
-        protected IntentService(string name) { this.name = name; }
+        protected IntentService() { }
 
         public override void OnCreate() => EnsureWorker();
 
         private void EnsureWorker()
         {
             if (worker != null) return;
-            worker = new HandlerThread("IntentService[" + name + "]");
+            worker = new HandlerThread("IntentService[IntentService]");
             worker.Start();
             handler = new Handler(worker.Looper);
         }
@@ -149,8 +147,7 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions) { Actions = actions; }
-        public string[] Actions { get; }
+        public IntentFilterAttribute(string[] actions) { }
         public string[] Categories { get; set; }
     }
 }

@@ -9,7 +9,6 @@ namespace Android.Appwidget
 {
     public class AppWidgetProviderInfo : Java.Lang.Object
     {
-        public ComponentName Provider { get; set; }
         public string Label { get; set; }
     }
 
@@ -26,7 +25,7 @@ namespace Android.Appwidget
         internal static AppWidgetProviderInfo InfoFor(string provider)
         {
             var spec = StandIn.Device.Profile.WidgetProviders.FirstOrDefault(p => p.Provider == provider);
-            return spec == null ? null : new AppWidgetProviderInfo { Provider = ComponentName.UnflattenFromString(spec.Provider), Label = spec.Label };
+            return spec == null ? null : new AppWidgetProviderInfo { Label = spec.Label };
         }
 
         // The bound provider of an allocated id, or null.
@@ -48,7 +47,7 @@ namespace Android.Appwidget
         public AppWidgetHostView CreateView(Context context, int appWidgetId, AppWidgetProviderInfo appWidget)
         {
             var view = OnCreateView(context, appWidgetId, appWidget);
-            view.SetAppWidget(appWidgetId, appWidget);
+            view.SetAppWidget(appWidget);
             return view;
         }
 
@@ -62,13 +61,8 @@ namespace Android.Appwidget
         private TextView labelView;
         public AppWidgetHostView(Context context) : base(context) { }
 
-        public int AppWidgetId { get; private set; }
-        public AppWidgetProviderInfo AppWidgetInfo { get; private set; }
-
-        public void SetAppWidget(int appWidgetId, AppWidgetProviderInfo info)
+        public void SetAppWidget(AppWidgetProviderInfo info)
         {
-            AppWidgetId = appWidgetId;
-            AppWidgetInfo = info;
             if (labelView == null)
             {
                 labelView = new TextView(Context)

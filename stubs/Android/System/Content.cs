@@ -54,14 +54,10 @@ namespace Android.Content
 
     public partial class ContextWrapper : Context
     {
-        private Context baseContext;
         protected ContextWrapper() { }
-        public ContextWrapper(Context @base) { baseContext = @base; }
-        protected virtual void AttachBaseContext(Context @base) { baseContext = @base; }
-        internal void Attach(Context @base) => AttachBaseContext(@base);
     }
 
-    public enum FileCreationMode { Private = 0, WorldReadable = 1, WorldWriteable = 2, MultiProcess = 4, Append = 32768 }
+    public enum FileCreationMode { Private = 0 }
 
     public class Intent : Java.Lang.Object
     {
@@ -97,7 +93,6 @@ namespace Android.Content
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
-        public string Type { get; set; }
         public string Package { get; set; }
         public ComponentName Component { get; set; }
         public ICollection<string> Categories => categories;
@@ -105,7 +100,7 @@ namespace Android.Content
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
-        public Intent SetType(string type) { Type = type; return this; }
+        public Intent SetType(string type) => this;
         public Intent AddCategory(string category) { (categories ??= new List<string>()).Add(category); return this; }
 
         private Intent Put(string name, object value) { (extras ??= new Bundle()).Map[name] = value; return this; }
@@ -150,12 +145,6 @@ namespace Android.Content
 
         public string PackageName { get; }
         public string ClassName { get; }
-
-        public static ComponentName UnflattenFromString(string str)
-        {
-            int slash = str?.IndexOf('/') ?? -1;
-            return slash < 0 ? null : new ComponentName(str.Substring(0, slash), str.Substring(slash + 1));
-        }
     }
 
     public class ContentResolver : Java.Lang.Object

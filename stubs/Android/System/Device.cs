@@ -101,7 +101,6 @@ namespace StandIn
         public static Activity Launch(Type activityType)
         {
             var activity = (Activity)Activator.CreateInstance(activityType);
-            activity.Attach(App);
             CurrentActivity = activity;
             activity.OnCreate(null);
             activity.OnStart();
@@ -170,7 +169,7 @@ namespace StandIn
         }
 
         internal static Android.Graphics.Drawables.Drawable IconFor(string packageName) =>
-            new Android.Graphics.Drawables.BitmapDrawable("package:" + packageName);  // the app icon, known by its package
+            new Android.Graphics.Drawables.BitmapDrawable();  // the app icon
 
         // ---- broadcasts ----
 
@@ -332,7 +331,6 @@ namespace StandIn
                 if (created)
                 {
                     service = (Service)Activator.CreateInstance(type);
-                    service.Attach(App);
                     services[type] = service;
                 }
                 id = service.LastStartId = ++startId;

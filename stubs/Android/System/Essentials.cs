@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum BatteryState { Unknown, Charging, Discharging, Full, NotCharging, NotPresent }
-    public enum EnergySaverStatus { Unknown, On, Off }
-    public enum BrowserLaunchMode { SystemPreferred, External }
+    public enum BatteryState { Unknown, Charging, Discharging, Full, NotCharging }
+    public enum EnergySaverStatus { On, Off }
+    public enum BrowserLaunchMode { SystemPreferred }
 
     public static class Battery
     {

@@ -7,8 +7,7 @@ namespace Java.Lang
     // The base of every Android object (View, Context, Intent ...). Nothing is native here.
     public class Object : IDisposable
     {
-        public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
-        protected virtual void Dispose(bool disposing) { }
+        public void Dispose() { GC.SuppressFinalize(this); }
     }
 
     public interface ICharSequence : IDisposable { }

@@ -13,11 +13,10 @@ namespace Android.Net
         private readonly string text;
         public string Scheme { get; }
         public string SchemeSpecificPart { get; }
-        public string Fragment { get; }
 
-        private Uri(string text, string scheme, string ssp, string fragment)
+        private Uri(string text, string scheme, string ssp)
         {
-            this.text = text; Scheme = scheme; SchemeSpecificPart = ssp; Fragment = fragment;
+            this.text = text; Scheme = scheme; SchemeSpecificPart = ssp;
         }
 
         public static Uri Parse(string uriString)
@@ -28,11 +27,11 @@ namespace Android.Net
             string scheme = colon > 0 && (stop < 0 || colon < stop) ? uriString.Substring(0, colon) : null;
             string rest = scheme == null ? uriString : uriString.Substring(colon + 1);
             int hash = rest.IndexOf('#');
-            return new Uri(uriString, scheme, hash < 0 ? rest : rest.Substring(0, hash), hash < 0 ? null : rest.Substring(hash + 1));
+            return new Uri(uriString, scheme, hash < 0 ? rest : rest.Substring(0, hash));
         }
 
         public static Uri FromParts(string scheme, string ssp, string fragment) =>
-            new Uri(scheme + ":" + ssp + (fragment == null ? "" : "#" + fragment), scheme, ssp, fragment);
+            new Uri(scheme + ":" + ssp + (fragment == null ? "" : "#" + fragment), scheme, ssp);
 
         // The path of "//authority/path?query" (or of a plain path).
         public string Path
@@ -95,15 +94,6 @@ namespace Android.Net.Wifi
             if (!Wifi.Enabled) return false;
             StandIn.Device.SendBroadcast(new Intent(ScanResultsAvailableAction).PutExtra("resultsUpdated", true));
             return true;
-        }
-
-        // Maps an RSSI (dBm) onto 0..numLevels-1 between -100 and -55 dBm.
-        public static int CalculateSignalLevel(int rssi, int numLevels)
-        {
-            const int min = -100, max = -55;
-            if (rssi <= min) return 0;
-            if (rssi >= max) return numLevels - 1;
-            return (int)((float)(rssi - min) * (numLevels - 1) / (max - min));
         }
     }
 }

@@ -23,11 +23,10 @@ namespace Android.OS
         [ThreadStatic] private static Looper current;
         private readonly object sync = new object();
         private readonly List<Entry> queue = new List<Entry>();
-        private long seq;
         private bool quit;
         internal Thread Thread { get; private set; }
 
-        private sealed class Entry { public long Due, Seq; public Handler Owner; public object Key; public Action Run; }
+        private sealed class Entry { public long Due; public Handler Owner; public object Key; public Action Run; }
 
         internal Looper(Thread thread) { Thread = thread; }
 
@@ -46,7 +45,7 @@ namespace Android.OS
             lock (sync)
             {
                 if (quit) return;
-                var e = new Entry { Due = SystemClock.DueIn(delayMillis), Seq = seq++, Owner = owner, Key = key, Run = run };
+                var e = new Entry { Due = SystemClock.DueIn(delayMillis), Owner = owner, Key = key, Run = run };
                 int i = queue.Count;
                 while (i > 0 && queue[i - 1].Due > e.Due) i--;
                 queue.Insert(i, e);
@@ -157,10 +156,9 @@ namespace Android.OS
         public bool PostDelayed(Action action, long delayMillis) { Looper.Enqueue(this, action, action, delayMillis); return true; }
         public void RemoveCallbacks(Action action) => Looper.Remove(this, action);
 
-        public Message ObtainMessage() => new Message { Target = this };
+        public Message ObtainMessage() => new Message();
         public bool SendMessage(Message msg)
         {
-            msg.Target = this;
             Looper.Enqueue(this, msg, () => HandleMessage(msg), 0);
             return true;
         }
@@ -170,7 +168,6 @@ namespace Android.OS
     public sealed class Message : Java.Lang.Object
     {
         public int Arg1 { get; set; }
-        public Handler Target { get; set; }
     }
 
     // A thread with its own looper.
@@ -226,15 +223,7 @@ namespace Android.OS
             Map.TryGetValue(key, out var v) ? v is long l ? l : v is int i ? i : defaultValue : defaultValue;
     }
 
-    public enum BuildVersionCodes
-    {
-        Base = 1, Base11 = 2, Cupcake = 3, Donut = 4, Eclair = 5, Eclair01 = 6, EclairMr1 = 7, Froyo = 8,
-        Gingerbread = 9, GingerbreadMr1 = 10, Honeycomb = 11, HoneycombMr1 = 12, HoneycombMr2 = 13,
-        IceCreamSandwich = 14, IceCreamSandwichMr1 = 15, JellyBean = 16, JellyBeanMr1 = 17, JellyBeanMr2 = 18,
-        Kitkat = 19, KitkatWatch = 20, Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26,
-        OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34,
-        CurDevelopment = 10000
-    }
+    public enum BuildVersionCodes { M = 23 }
 
     public static class Build
     {

@@ -9,18 +9,13 @@ using Android.Graphics.Drawables;
 namespace Android.Content.PM
 {
     public enum Permission { Granted = 0, Denied = -1 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { SingleTask = 2 }
 
     [Flags]
-    public enum ConfigChanges
-    {
-        Mcc = 0x1, Mnc = 0x2, Locale = 0x4, Touchscreen = 0x8, Keyboard = 0x10, KeyboardHidden = 0x20,
-        Navigation = 0x40, Orientation = 0x80, ScreenLayout = 0x100, UiMode = 0x200, ScreenSize = 0x400,
-        SmallestScreenSize = 0x800, Density = 0x1000, LayoutDirection = 0x2000, FontScale = 0x40000000
-    }
+    public enum ConfigChanges { KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }
 
     [Flags]
-    public enum PackageInfoFlags { Activities = 0x1, Services = 0x4, MetaData = 0x80, MatchDefaultOnly = 0x10000 }
+    public enum PackageInfoFlags { }
 
     public class PackageManager : Java.Lang.Object
     {
@@ -63,15 +58,14 @@ namespace Android.Content.PM
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
             if (packageName == StandIn.Device.PackageName)
-                return new PackageInfo { PackageName = packageName, VersionName = StandIn.Device.ManifestAttribute("versionName") };
+                return new PackageInfo { VersionName = StandIn.Device.ManifestAttribute("versionName") };
             var p = Find(packageName) ?? throw new NameNotFoundException(packageName);
-            return new PackageInfo { PackageName = p.Package, VersionName = p.Version };
+            return new PackageInfo { VersionName = p.Version };
         }
     }
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
         public string VersionName { get; set; }
     }
 

@@ -77,13 +77,13 @@ namespace Android.Telephony
 
 namespace Android.Media
 {
-    public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
-    public enum RingerMode { Silent = 0, Vibrate = 1, Normal = 2 }
+    public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Notification = 5 }
+    public enum RingerMode { Silent = 0, Normal = 2 }
 
     [global::System.Flags]
-    public enum VolumeNotificationFlags { ShowUi = 1, AllowRingerModes = 2, PlaySound = 4, RemoveSoundAndVibrate = 8, Vibrate = 16 }
+    public enum VolumeNotificationFlags { PlaySound = 4 }
 
-    // Stream volumes are the profile's "volumes" (music, ring, notification, system, voice_call, alarm).
+    // Stream volumes are the profile's "volumes" (music, ring, notification, system, voice_call).
     public class AudioManager : Java.Lang.Object
     {
         public const string RingerModeChangedAction = "android.media.RINGER_MODE_CHANGED";
@@ -136,13 +136,13 @@ namespace Android.Media
         }
     }
 
-    public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4, All = 7 }
+    public enum RingtoneType { Notification = 2 }
 
     // The default sounds are the settings' content URIs; playing one prints `sound: NAME`.
     public static class RingtoneManager
     {
         public static Android.Net.Uri GetDefaultUri(RingtoneType type) =>
-            Android.Net.Uri.Parse("content://settings/system/" + (type == RingtoneType.Notification ? "notification_sound" : type == RingtoneType.Alarm ? "alarm_alert" : "ringtone"));
+            Android.Net.Uri.Parse("content://settings/system/notification_sound");
 
         public static Ringtone GetRingtone(Context context, Android.Net.Uri uri) => uri == null ? null : new Ringtone(uri);
     }
@@ -245,7 +245,5 @@ namespace Android.Util
             return 0;
         }
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-        public static int Error(string tag, string msg) => Write("E", tag, msg);
     }
 }

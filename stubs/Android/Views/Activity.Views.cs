@@ -7,7 +7,6 @@ namespace Android.App
     public partial class Activity
     {
         StandIn.ContentFrame contentRoot;
-        Window window;
 
         // The screen-sized frame that SetContentView fills.
         internal StandIn.ContentFrame ContentRoot => contentRoot ??= new StandIn.ContentFrame(this);
@@ -21,6 +20,5 @@ namespace Android.App
         public virtual View FindViewById(int id) => ContentRoot.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
         public virtual LayoutInflater LayoutInflater => new LayoutInflater(this);
-        public virtual Window Window => window ??= new Window(this, ContentRoot);
     }
 }

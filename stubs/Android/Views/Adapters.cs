@@ -12,64 +12,16 @@ namespace Android.Widget
     public interface IAdapter
     {
         int Count { get; }
-        Java.Lang.Object GetItem(int position);
-        long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
     public interface IListAdapter : IAdapter { }
-    public interface IFilterable { Filter Filter { get; } }
+    public interface IFilterable { }
 
-    public abstract class AdapterView : ViewGroup
-    {
-        protected AdapterView(Context context) : base(context) { }
-        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-
-        internal abstract IAdapter RawAdapter { get; }
-        public event EventHandler<ItemClickEventArgs> ItemClick;
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
-        internal bool HasItemListeners => ItemClick != null || ItemLongClick != null;
-
-        internal bool PerformItemClick(View row)
-        {
-            int pos = IndexOfChild(row);
-            if (pos < 0 || ItemClick == null) return false;
-            ItemClick(this, new ItemClickEventArgs(this, row, pos, RawAdapter.GetItemId(pos)));
-            return true;
-        }
-
-        internal bool PerformItemLongClick(View row)
-        {
-            int pos = IndexOfChild(row);
-            if (pos < 0 || ItemLongClick == null) return false;
-            var a = new ItemLongClickEventArgs(true, this, row, pos, RawAdapter.GetItemId(pos));
-            ItemLongClick(this, a);
-            return a.Handled;
-        }
-
-        public class ItemClickEventArgs : EventArgs
-        {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
-        }
-        public class ItemLongClickEventArgs : ItemClickEventArgs
-        {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { Handled = handled; }
-            public bool Handled { get; set; }
-        }
-    }
-
-    public class ListView : AdapterView
+    public class ListView : ViewGroup
     {
         IListAdapter adapter;
-        public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
-        internal override IAdapter RawAdapter => adapter;
         public IListAdapter Adapter
         {
             get => adapter;
@@ -99,8 +51,6 @@ namespace Android.Widget
     {
         internal event Action Changed;
         public abstract int Count { get; }
-        public abstract Java.Lang.Object GetItem(int position);
-        public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual void NotifyDataSetChanged() => Changed?.Invoke();
     }
@@ -128,8 +78,6 @@ namespace Android.Widget
 
         public Context Context { get; }
         public override int Count => items.Count;
-        public override Java.Lang.Object GetItem(int position) => Boxed.Of(items[position]);
-        public override long GetItemId(int position) => position;
         public void SetNotifyOnChange(bool notifyOnChange) => this.notifyOnChange = notifyOnChange;
         public override void NotifyDataSetChanged() { base.NotifyDataSetChanged(); notifyOnChange = true; }
         internal void ItemsChanged() { if (notifyOnChange) NotifyDataSetChanged(); }
@@ -172,7 +120,7 @@ namespace Android.Widget
     {
         public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, objects?.Cast<object>()) { }
 
-        public new T GetItem(int position) => (T)items[position];
+        public T GetItem(int position) => (T)items[position];
         public void AddAll(ICollection<T> collection) { items.AddRange(collection.Cast<object>()); ItemsChanged(); }
     }
 
@@ -181,8 +129,11 @@ namespace Android.Widget
     {
         protected abstract FilterResults PerformFiltering(Java.Lang.ICharSequence constraint);
         protected abstract void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results);
-        public void InvokeFilter(Java.Lang.ICharSequence constraint) => PublishResults(constraint, PerformFiltering(constraint));
-        public void InvokeFilter(string constraint) => InvokeFilter(constraint == null ? null : new Java.Lang.String(constraint));
+        public void InvokeFilter(string constraint)
+        {
+            var c = constraint == null ? null : new Java.Lang.String(constraint);
+            PublishResults(c, PerformFiltering(c));
+        }
 
         public class FilterResults : Java.Lang.Object
         {

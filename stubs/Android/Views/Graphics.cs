@@ -10,10 +10,8 @@ namespace Android.Graphics
     {
         readonly uint argb;
         public Color(int argb) { this.argb = unchecked((uint)argb); }
-        public Color(int r, int g, int b) : this(r, g, b, 255) { }
         public Color(int r, int g, int b, int a) { argb = (uint)(((a & 255) << 24) | ((r & 255) << 16) | ((g & 255) << 8) | (b & 255)); }
 
-        public byte A => (byte)(argb >> 24);
         public byte R => (byte)(argb >> 16);
         public byte G => (byte)(argb >> 8);
         public byte B => (byte)argb;
@@ -45,9 +43,6 @@ namespace Android.Graphics
         public static Color LightGray => new Color(unchecked((int)0xFFD3D3D3));
 
         public static implicit operator int(Color c) => c.ToArgb();
-        public static explicit operator Color(int argb) => new Color(argb);
-        public static bool operator ==(Color a, Color b) => a.argb == b.argb;
-        public static bool operator !=(Color a, Color b) => a.argb != b.argb;
         public override bool Equals(object obj) => obj is Color c && c.argb == argb;
         public override int GetHashCode() => (int)argb;
         public override string ToString() => "#" + argb.ToString("X8");
@@ -57,9 +52,7 @@ namespace Android.Graphics
     {
         public int X { get; set; }
         public int Y { get; set; }
-        public Point() { }
         public Point(int x, int y) { X = x; Y = y; }
-        public void Set(int x, int y) { X = x; Y = y; }
         public override bool Equals(object obj) => obj is Point p && p.X == X && p.Y == Y;
         public override int GetHashCode() => X * 31 + Y;
         public override string ToString() => $"Point({X}, {Y})";
@@ -81,7 +74,6 @@ namespace Android.Graphics.Drawables
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable() { }
         public ColorDrawable(Color color) { Color = color; }
         public Color Color { get; set; }
         internal override IEnumerable<int> DumpColors => new[] { Color.ToArgb() };
@@ -95,10 +87,9 @@ namespace Android.Graphics.Drawables
         internal override IEnumerable<int> DumpColors => colors;
     }
 
-    // An image (or any other drawable file) from the res folder, known by its file.
+    // An image (or any other drawable file) from the res folder.
     public class BitmapDrawable : Drawable
     {
-        internal string File { get; }
-        internal BitmapDrawable(string file) { File = file; }
+        internal BitmapDrawable() { }
     }
 }

@@ -9,14 +9,10 @@ namespace JoanZapata.XamarinIconify
 {
     public interface IIcon
     {
-        string Key { get; }
-        char Character { get; }
     }
 
     public interface IIconFontDescriptor
     {
-        string TtfFileName { get; }
-        IIcon[] Characters();
     }
 
     public class Iconify
@@ -41,19 +37,17 @@ namespace JoanZapata.XamarinIconify.Fonts
 {
     public abstract class EmptyIconModule : IIconFontDescriptor
     {
-        public abstract string TtfFileName { get; }
-        public IIcon[] Characters() => new IIcon[0];
     }
 
-    public class FontAwesomeModule : EmptyIconModule { public override string TtfFileName => "fonts/fontawesome.ttf"; }
-    public class EntypoModule : EmptyIconModule { public override string TtfFileName => "fonts/entypo.ttf"; }
-    public class TypiconsModule : EmptyIconModule { public override string TtfFileName => "fonts/typicons.ttf"; }
-    public class MaterialModule : EmptyIconModule { public override string TtfFileName => "fonts/material.ttf"; }
-    public class MaterialCommunityModule : EmptyIconModule { public override string TtfFileName => "fonts/material-community.ttf"; }
-    public class WeathericonsModule : EmptyIconModule { public override string TtfFileName => "fonts/weathericons.ttf"; }
-    public class SimpleLineIconsModule : EmptyIconModule { public override string TtfFileName => "fonts/simplelineicons.ttf"; }
-    public class MeteoconsModule : EmptyIconModule { public override string TtfFileName => "fonts/meteocons.ttf"; }
-    public class IonIconsModule : EmptyIconModule { public override string TtfFileName => "fonts/ionicons.ttf"; }
+    public class FontAwesomeModule : EmptyIconModule { }
+    public class EntypoModule : EmptyIconModule { }
+    public class TypiconsModule : EmptyIconModule { }
+    public class MaterialModule : EmptyIconModule { }
+    public class MaterialCommunityModule : EmptyIconModule { }
+    public class WeathericonsModule : EmptyIconModule { }
+    public class SimpleLineIconsModule : EmptyIconModule { }
+    public class MeteoconsModule : EmptyIconModule { }
+    public class IonIconsModule : EmptyIconModule { }
 }
 
 namespace JoanZapata.XamarinIconify.Widget
@@ -63,6 +57,5 @@ namespace JoanZapata.XamarinIconify.Widget
     {
         public IconTextView(Context context) : base(context) { }
         public IconTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public IconTextView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
     }
 }

@@ -51,24 +51,8 @@ namespace Android.Views
             if (parentView == null) return;
             foreach (var el in parent.Elements())
             {
-                string tag = el.Name.LocalName;
-                if (tag == "requestFocus" || tag == "tag") continue;
-                var attrs = new XmlAttributeSet(el);
-                if (tag == "include")
-                {
-                    var inc = Load(ResourceTable.RefId((string)el.Attribute("layout")));
-                    if (inc.Name.LocalName == "merge") { InflateChildren(inc, parentView); continue; }
-                    var iv = Create(inc);
-                    var ilp = parentView.GenerateLayoutParams(attrs.Get("layout_width") != null ? attrs : new XmlAttributeSet(inc));
-                    InflateChildren(inc, iv as ViewGroup);
-                    iv.FinishInflate();
-                    if (attrs.Get("id") is string id) iv.Id = ResourceTable.RefId(id);
-                    if (attrs.Get("visibility") is string vis) iv.Visibility = vis == "gone" ? ViewStates.Gone : vis == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
-                    parentView.AddView(iv, ilp);
-                    continue;
-                }
                 var v = Create(el);
-                var lp = parentView.GenerateLayoutParams(attrs);
+                var lp = parentView.GenerateLayoutParams(new XmlAttributeSet(el));
                 InflateChildren(el, v as ViewGroup);
                 v.FinishInflate();
                 parentView.AddView(v, lp);
@@ -78,7 +62,7 @@ namespace Android.Views
         // A view by tag: short Android.Widget / Android.Views names, or a full (case-insensitive) class name.
         View Create(XElement el)
         {
-            string tag = el.Name.LocalName == "view" ? (string)el.Attribute("class") : el.Name.LocalName;
+            string tag = el.Name.LocalName;
             var type = FindType(tag) ?? throw new InvalidOperationException("Binary XML: Error inflating class " + tag);
             var ctor = type.GetConstructors().FirstOrDefault(c =>
             {
@@ -106,13 +90,6 @@ namespace Android.Views
             return null;
         }
     }
-
-    public class Window : Java.Lang.Object
-    {
-        internal Window(Context context, View decor) { Context = context; DecorView = decor; }
-        public Context Context { get; }
-        public View DecorView { get; }
-    }
 }
 
 namespace Android.Views.Animations
@@ -120,7 +97,6 @@ namespace Android.Views.Animations
     // An animation read from res/anim; starting it changes nothing on screen (no rendering here).
     public class Animation : Java.Lang.Object
     {
-        public long Duration { get; set; }
     }
 
     public static class AnimationUtils
@@ -128,16 +104,14 @@ namespace Android.Views.Animations
         public static Animation LoadAnimation(Context context, int id)
         {
             string file = ResourceTable.FileOf(id) ?? throw new InvalidOperationException("No animation resource 0x" + id.ToString("x8"));
-            var durations = XDocument.Load(file).Root.DescendantsAndSelf()
-                .Select(e => (string)e.Attribute(XName.Get("duration", ResourceTable.AndroidNs))).Where(d => d != null).Select(ResourceTable.Integer);
-            return new Animation { Duration = durations.DefaultIfEmpty(0).Max() };
+            return new Animation();
         }
     }
 }
 
 namespace Android.Views.InputMethods
 {
-    [Flags] public enum ShowFlags { Implicit = 1, Forced = 2 }
+    [Flags] public enum ShowFlags { Implicit = 1 }
 
     public class InputMethodManager : Java.Lang.Object
     {

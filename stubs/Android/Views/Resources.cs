@@ -14,7 +14,7 @@ using StandIn;
 
 namespace Android.Content.Res
 {
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2, Square = 3 }
+    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
 
     public class Configuration : Java.Lang.Object
     {
@@ -57,7 +57,7 @@ namespace Android.Content.Res
             string raw = ResourceTable.RawValue(id);
             if (raw != null) return new ColorDrawable(ParseColor(raw));
             string file = ResourceTable.FileOf(id) ?? throw new NotFoundException("Drawable resource 0x" + id.ToString("x8"));
-            if (!file.EndsWith(".xml")) return new BitmapDrawable(file);
+            if (!file.EndsWith(".xml")) return new BitmapDrawable();
             var root = XDocument.Load(file).Root;
             XNamespace a = ResourceTable.AndroidNs;
             switch (root.Name.LocalName)
@@ -74,7 +74,7 @@ namespace Android.Content.Res
                 case "color": return new ColorDrawable(ParseColor((string)root.Attribute(a + "color")));
                 case "selector" when type == "color":
                     return new ColorDrawable(ParseColor((string)root.Elements().Last().Attribute(a + "color")));
-                default: return new BitmapDrawable(file);
+                default: return new BitmapDrawable();
             }
         }
 
@@ -128,22 +128,11 @@ namespace Android.Util
                                    ?? attrs.FirstOrDefault(a => a.Name.LocalName == name))?.Value;
     }
 
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
+    public enum ComplexUnitType { Px = 0 }
 
     public static class TypedValue
     {
-        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
-        {
-            switch (unit)
-            {
-                case ComplexUnitType.Dip: return value * metrics.Density;
-                case ComplexUnitType.Sp: return value * metrics.Density;
-                case ComplexUnitType.Pt: return value * metrics.Density * 160f / 72f;
-                case ComplexUnitType.In: return value * metrics.Density * 160f;
-                case ComplexUnitType.Mm: return value * metrics.Density * 160f / 25.4f;
-                default: return value;
-            }
-        }
+        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics) => value;
     }
 
     public class DisplayMetrics : Java.Lang.Object

@@ -120,8 +120,7 @@ namespace StandIn
 
         static void Send(View v, MotionEventActions action, float rawX, float rawY)
         {
-            var o = v.ScreenOrigin();
-            v.DispatchTouchEvent(new MotionEvent(action, rawX - o.x, rawY - o.y, rawX, rawY));
+            v.DispatchTouchEvent(new MotionEvent(action, rawX, rawY));
         }
 
         static void Stroke(View v, float x1, float y1, float x2, float y2, int holdMs)
@@ -176,7 +175,7 @@ namespace StandIn
 
         public static void Type(View v, string text, bool submit) => Find<SearchView>(v).SetQuery(text, submit);
 
-        public static void Seek(View v, int progress) => Find<SeekBar>(v).SetProgress(progress, true);
+        public static void Seek(View v, int progress) => Find<SeekBar>(v).SetProgress(progress);
 
         public static void Check(View v, bool on)
         {

@@ -92,7 +92,6 @@ namespace Android.Support.V4.View
 
         public interface IOnPageChangeListener
         {
-            void OnPageScrollStateChanged(int state);
             void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
             void OnPageSelected(int position);
         }
@@ -120,7 +119,6 @@ namespace Android.Support.V4.View
     public class PagerTitleStrip : ViewGroup
     {
         readonly TextView current;
-        public PagerTitleStrip(Context context) : this(context, null) { }
         public PagerTitleStrip(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             current = new TextView(context);
@@ -134,7 +132,6 @@ namespace Android.Support.V4.View
 
     public class PagerTabStrip : PagerTitleStrip
     {
-        public PagerTabStrip(Context context) : base(context) { }
         public PagerTabStrip(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 }

@@ -15,13 +15,12 @@ namespace Android.Views
 {
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
     public enum SoundEffects { Click = 0 }
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4 }
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2 }
 
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0, CenterHorizontal = 1, Left = 3, Right = 5, FillHorizontal = 7, CenterVertical = 16, Center = 17,
-        Top = 48, Bottom = 80, FillVertical = 112, Fill = 119, Start = 8388611, End = 8388613,
+        Left = 3, Center = 17,
     }
 
     public interface IViewParent
@@ -31,16 +30,13 @@ namespace Android.Views
 
     public class MotionEvent : Java.Lang.Object
     {
-        readonly float x, y;
-        internal MotionEvent(MotionEventActions action, float x, float y, float rawX, float rawY)
+        internal MotionEvent(MotionEventActions action, float rawX, float rawY)
         {
-            Action = action; this.x = x; this.y = y; RawX = rawX; RawY = rawY;
+            Action = action; RawX = rawX; RawY = rawY;
         }
         public MotionEventActions Action { get; }
         public float RawX { get; }
         public float RawY { get; }
-        public float GetX() => x;
-        public float GetY() => y;
     }
 
     public class View : Java.Lang.Object
@@ -54,8 +50,7 @@ namespace Android.Views
 
         public View(Context context) { Context = context; }
         public View(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context)
+        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context)
         {
             if (attrs is XmlAttributeSet a) ReadAttributes(a);
         }
@@ -67,8 +62,6 @@ namespace Android.Views
             switch (a.Get("visibility")) { case "invisible": visibility = ViewStates.Invisible; break; case "gone": visibility = ViewStates.Gone; break; }
             if (a.Get("background") is string bg)
                 Background = bg.StartsWith("#") ? new ColorDrawable(Resources.ParseColor(bg)) : Resources.Shared.GetDrawable(StandIn.ResourceTable.RefId(bg));
-            if (a.Get("clickable") is string c) Clickable = c == "true";
-            if (a.Get("enabled") is string en) Enabled = en != "false";
         }
 
         public Context Context { get; }
@@ -154,21 +147,18 @@ namespace Android.Views
             public bool OnTouch(View v, MotionEvent e) { var a = new TouchEventArgs(true, e); touch?.Invoke(v, a); return a.Handled; }
         }
 
-        // A row of a list listens through its list's item listeners.
         internal bool ListensToInput =>
-            Clickable || LongClickable || touchListener != null || (Parent is Widget.AdapterView av && av.HasItemListeners);
+            Clickable || LongClickable || touchListener != null;
 
         public virtual bool PerformClick()
         {
             if (clickListener != null) { clickListener.OnClick(this); return true; }
-            if (Parent is Widget.AdapterView av) return av.PerformItemClick(this);
             return false;
         }
 
         public virtual bool PerformLongClick()
         {
             if (longClickListener != null) return longClickListener.OnLongClick(this);
-            if (Parent is Widget.AdapterView av) return av.PerformItemLongClick(this);
             return false;
         }
 
@@ -183,7 +173,6 @@ namespace Android.Views
             bool clickable = Clickable || LongClickable;
             if (!Enabled || !clickable) return clickable;
             if (e.Action == MotionEventActions.Down) pressed = true;
-            else if (e.Action == MotionEventActions.Cancel) pressed = false;
             else if (e.Action == MotionEventActions.Up && pressed) { pressed = false; if (Clickable) PerformClick(); }
             return true;
         }
@@ -193,13 +182,11 @@ namespace Android.Views
         internal virtual View FindViewTraversal(int id) => Id == id ? this : null;
 
         // Draw pass: OnDraw unless it will not draw, then the children.
-        bool? willNotDraw;
         internal virtual bool WillNotDrawDefault => false;
-        public void SetWillNotDraw(bool willNotDraw) => this.willNotDraw = willNotDraw;
         public virtual void Draw(Canvas canvas)
         {
             if (visibility != ViewStates.Visible) return;
-            if (!(willNotDraw ?? WillNotDrawDefault) || Background != null) OnDraw(canvas);
+            if (!WillNotDrawDefault || Background != null) OnDraw(canvas);
             DispatchDraw(canvas);
         }
         protected virtual void OnDraw(Canvas canvas) { }
@@ -213,8 +200,7 @@ namespace Android.Views
 
         public virtual void BringToFront() => (Parent as ViewGroup)?.BringChildToFront(this);
 
-        internal Animation Animation { get; private set; }
-        public void StartAnimation(Animation animation) => Animation = animation;
+        public void StartAnimation(Animation animation) { }
 
         // Shown: visible with shown ancestors, attached to the screen (activity content or an open popup).
         public bool IsShown
@@ -258,10 +244,8 @@ namespace Android.Views
 
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-        internal int IndexOfChild(View child) => children.IndexOf(child);
 
-        public virtual void AddView(View child) => AddView(child, -1);
-        public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
+        public virtual void AddView(View child) => AddView(child, -1, child.LayoutParameters ?? GenerateDefaultLayoutParams());
         public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
@@ -342,10 +326,9 @@ namespace Android.Views
             {
                 var a = attrs as XmlAttributeSet;
                 int D(string name) => a?.Get(name) is string v ? (int)StandIn.ResourceTable.Dimension(v) : -1;
-                int all = D("layout_margin"), h = D("layout_marginHorizontal"), vt = D("layout_marginVertical");
+                int all = D("layout_margin");
                 int Pick(params int[] xs) => Math.Max(0, xs.FirstOrDefault(x => x >= 0, 0));
-                SetMargins(Pick(D("layout_marginLeft"), D("layout_marginStart"), h, all), Pick(D("layout_marginTop"), vt, all),
-                    Pick(D("layout_marginRight"), D("layout_marginEnd"), h, all), Pick(D("layout_marginBottom"), vt, all));
+                SetMargins(Pick(all), Pick(all), Pick(all), Pick(D("layout_marginBottom"), all));
             }
             public int LeftMargin { get; set; }
             public int TopMargin { get; set; }

@@ -13,13 +13,12 @@ using StandIn;
 namespace Android.Widget
 {
     public enum Orientation { Horizontal = 0, Vertical = 1 }
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     public class FrameLayout : ViewGroup
     {
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
         internal override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
@@ -36,16 +35,12 @@ namespace Android.Widget
 
     public class ScrollView : FrameLayout
     {
-        public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
     public class HorizontalScrollView : FrameLayout
     {
-        public HorizontalScrollView(Context context) : base(context) { }
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
     public class RelativeLayout : ViewGroup
@@ -80,8 +75,7 @@ namespace Android.Widget
         }
 
         public Orientation Orientation { get; set; }
-        GravityFlags gravity;
-        public virtual void SetGravity(GravityFlags gravity) => this.gravity = gravity;
+        public virtual void SetGravity(GravityFlags gravity) { }
 
         internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() =>
             Orientation == Orientation.Vertical ? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent) : new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
@@ -121,7 +115,6 @@ namespace Android.Widget
     {
         public TextView(Context context) : base(context) { }
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         internal override void ReadAttributes(XmlAttributeSet a)
         {
@@ -142,23 +135,13 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { Clickable = true; }
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
     }
 
     public class CompoundButton : Button
     {
         bool isChecked;
-        public CompoundButton(Context context) : base(context) { }
         public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-
-        internal override void ReadAttributes(XmlAttributeSet a)
-        {
-            base.ReadAttributes(a);
-            isChecked = a.Get("checked") == "true";
-        }
 
         public virtual bool Checked
         {
@@ -167,7 +150,7 @@ namespace Android.Widget
             {
                 if (isChecked == value) return;
                 isChecked = value;
-                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
                 OnCheckedChanged(value);
             }
         }
@@ -180,23 +163,17 @@ namespace Android.Widget
 
         public class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-            public bool IsChecked { get; }
         }
     }
 
     public class Switch : CompoundButton
     {
-        public Switch(Context context) : base(context) { }
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
     public class RadioButton : CompoundButton
     {
-        public RadioButton(Context context) : base(context) { }
         public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         // A checked radio button stays checked when clicked; its group unchecks the others.
         public override void Toggle() { if (!Checked) Checked = true; }
@@ -210,68 +187,52 @@ namespace Android.Widget
     public class ProgressBar : View
     {
         int max = 100, progress;
-        public ProgressBar(Context context) : base(context) { }
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         internal override void ReadAttributes(XmlAttributeSet a)
         {
             base.ReadAttributes(a);
             if (a.Get("max") is string m) max = Math.Max(0, ResourceTable.Integer(m));
-            if (a.Get("progress") is string p) progress = Math.Clamp(ResourceTable.Integer(p), 0, max);
         }
 
         public int Max
         {
             get => max;
-            set { max = Math.Max(0, value); if (progress > max) SetProgress(max, false); }
+            set { max = Math.Max(0, value); if (progress > max) SetProgress(max); }
         }
-        public int Progress { get => progress; set => SetProgress(value, false); }
+        public int Progress { get => progress; set => SetProgress(value); }
 
-        internal void SetProgress(int value, bool fromUser)
+        internal void SetProgress(int value)
         {
             value = Math.Clamp(value, 0, max);
             if (value == progress) return;
             progress = value;
-            OnProgressRefresh(fromUser);
+            OnProgressRefresh();
         }
-        internal virtual void OnProgressRefresh(bool fromUser) { }
+        internal virtual void OnProgressRefresh() { }
     }
 
     public class SeekBar : ProgressBar
     {
-        public SeekBar(Context context) : base(context) { }
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 
-        internal override void OnProgressRefresh(bool fromUser) =>
-            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
+        internal override void OnProgressRefresh() =>
+            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(Progress));
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
-            public SeekBar SeekBar { get; }
+            public ProgressChangedEventArgs(int progress) { Progress = progress; }
             public int Progress { get; }
-            public bool FromUser { get; }
         }
     }
 
     public class ImageView : View
     {
-        public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
-        internal override void ReadAttributes(XmlAttributeSet a)
-        {
-            base.ReadAttributes(a);
-            if (a.Get("src") is string s && ResourceTable.RefId(s) is int id && id != 0) Drawable = Resources.Shared.GetDrawable(id);
-        }
-
-        public Drawable Drawable { get; private set; }
-        public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
+        public virtual void SetImageDrawable(Drawable drawable) { }
     }
 
     public class SearchView : LinearLayout
@@ -279,9 +240,7 @@ namespace Android.Widget
         IOnQueryTextListener listener;
         string query = "";
 
-        public SearchView(Context context) : base(context) { }
         public SearchView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public SearchView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public void SetOnQueryTextListener(IOnQueryTextListener l) => listener = l;
 
@@ -310,11 +269,8 @@ namespace Android.Widget
     public class Toast : Java.Lang.Object
     {
         readonly string text;
-        Toast(string text, ToastLength duration) { this.text = text; Duration = duration; }
-        public ToastLength Duration { get; set; }
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
-        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId), duration);
-        public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text?.ToString(), duration);
+        Toast(string text) { this.text = text; }
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
         public void Show() => Device.Print("toast: " + text);
     }
 
@@ -323,7 +279,6 @@ namespace Android.Widget
         internal readonly PopupRoot Root;
         View content;
 
-        public PopupWindow(View contentView, int width, int height) : this(contentView, width, height, false) { }
         public PopupWindow(View contentView, int width, int height, bool focusable)
         {
             Root = new PopupRoot(this, contentView?.Context);
@@ -346,25 +301,13 @@ namespace Android.Widget
         public bool IsShowing { get; private set; }
         public event EventHandler DismissEvent;
 
-        public void ShowAsDropDown(View anchor) => ShowAsDropDown(anchor, 0, 0);
-        public void ShowAsDropDown(View anchor, int xoff, int yoff) => ShowAsDropDown(anchor, xoff, yoff, GravityFlags.Top | GravityFlags.Start);
         // Below the anchor, or above it when the screen has no room below.
-        public void ShowAsDropDown(View anchor, int xoff, int yoff, GravityFlags gravity)
+        public void ShowAsDropDown(View anchor)
         {
             var o = anchor.ScreenOrigin();
-            int h = Root.Height, y = (int)o.y + anchor.Height + yoff;
-            if (y + h > (Device.Profile?.Screen.Height ?? int.MaxValue) && o.y - h >= 0) y = (int)o.y - h - yoff;
-            Show((int)o.x + xoff, y);
-        }
-
-        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y)
-        {
-            int sw = Device.Profile?.Screen.Width ?? 0, sh = Device.Profile?.Screen.Height ?? 0;
-            var hg = gravity & GravityFlags.FillHorizontal;
-            var vg = gravity & GravityFlags.FillVertical;
-            int px = hg == GravityFlags.Right ? sw - Root.Width - x : hg == GravityFlags.CenterHorizontal ? (sw - Root.Width) / 2 + x : x;
-            int py = vg == GravityFlags.Bottom ? sh - Root.Height - y : vg == GravityFlags.CenterVertical ? (sh - Root.Height) / 2 + y : y;
-            Show(px, py);
+            int h = Root.Height, y = (int)o.y + anchor.Height;
+            if (y + h > (Device.Profile?.Screen.Height ?? int.MaxValue) && o.y - h >= 0) y = (int)o.y - h;
+            Show((int)o.x, y);
         }
 
         void Show(int x, int y)
