@@ -118,7 +118,10 @@ namespace Launcher.Tests
         [Fact]
         public void LanguagesPanelListsTheLanguagesSortedAndOpensTheLocaleSettings()
         {
-            string output = Run("tap languages_button\ndump supportedLanguages\ntap languagesSettings");
+            // One panel at a time: opening languages hides battery.
+            string output = Run("tap battery_button\ntap languages_button\ndump layout_main\ndump supportedLanguages\ntap languagesSettings");
+            Assert.Equal(new[] { "LanguagesViewLayout" }, System.Array.ConvertAll(Lines(output, "ViewLayout #"), l => l.Split(' ')[0]));
+            output = System.Linq.Enumerable.Last(output.Split("#supportedLanguages"));
 
             string[] languages = System.Array.ConvertAll(Lines(output, "TextView \""), l => l.Split('"')[1]);
             Assert.Equal(8, languages.Length);
