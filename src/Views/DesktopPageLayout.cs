@@ -9,15 +9,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
     /// </summary>
     public class DesktopPageLayout : RelativeLayout
     {
-        public DesktopPageLayout(Context context) : base(context)
-        {
-        }
-
         public DesktopPageLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public DesktopPageLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
     }

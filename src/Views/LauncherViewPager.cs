@@ -11,10 +11,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
     /// </summary>
     public class LauncherViewPager : ViewPager
     {
-        public LauncherViewPager(Context context) : base(context)
-        {
-        }
-
         public LauncherViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

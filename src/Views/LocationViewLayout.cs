@@ -19,15 +19,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         private TextView latitudeText;
         private TextView longitudeText;
 
-        public LocationViewLayout(Context context) : base(context)
-        {
-        }
-
         public LocationViewLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public LocationViewLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 

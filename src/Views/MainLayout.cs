@@ -14,15 +14,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
     {
         private List<DynamicViewLayoutBase> panels = new List<DynamicViewLayoutBase>();
 
-        public MainLayout(Context context) : base(context)
-        {
-        }
-
         public MainLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public MainLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 

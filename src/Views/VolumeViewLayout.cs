@@ -24,15 +24,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         private LinearLayout controlsContainer;
         private readonly List<VolumeControl> volumeControls = new List<VolumeControl>();
 
-        public VolumeViewLayout(Context context) : base(context)
-        {
-        }
-
         public VolumeViewLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public VolumeViewLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 

@@ -27,15 +27,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         /// </summary>
         public WifiService WifiService { get; private set; }
 
-        public WifiViewLayout(Context context) : base(context)
-        {
-        }
-
         public WifiViewLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public WifiViewLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 

@@ -52,15 +52,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         private Handler clockHandler;
         private Action clockRunnable;
 
-        public WindowsTaskBarLayout(Context context) : base(context)
-        {
-        }
-
         public WindowsTaskBarLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public WindowsTaskBarLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
 

@@ -61,27 +61,18 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void WifiPanelListsTheScannedNetworksAndMarksTheConnectedOne()
+        public void WifiPanelListsTheScannedNetworksByStrengthAndSecurityAndMarksTheConnectedOne()
         {
-            string output = Run("tap wifi_button\ndump\ngrant 102\ndump wifiview");
-
-            Assert.Contains("permissions 102: ", output);
-            Assert.Contains("#wifiCurrentNetwork \"Connected to HomeNet\"", output);
-            Assert.Contains("\"Good signal, secured (WPA), connected\"", output);
-            Assert.Contains("\"Medium signal, open\"", output);
-            Assert.Contains("\"Weak signal, secured (WEP)\"", output);
-        }
-
-        [Fact]
-        public void WifiSignalLevelsAndCapabilitiesMapToStrengthAndSecurity()
-        {
-            string networks = "[{\"ssid\":\"A\",\"capabilities\":\"[WPA3-SAE]\",\"level\":-60},{\"ssid\":\"B\",\"capabilities\":\"[WPA2-EAP-CCMP]\",\"level\":-61},"
+            // Levels on each side of the -60, -75 and -90 boundaries.
+            string networks = "[{\"ssid\":\"HomeNet\",\"capabilities\":\"[WPA3-SAE]\",\"level\":-60},{\"ssid\":\"B\",\"capabilities\":\"[WPA2-EAP-CCMP]\",\"level\":-61},"
                 + "{\"ssid\":\"C\",\"capabilities\":\"\",\"level\":-75},{\"ssid\":\"D\",\"capabilities\":\"[WEP]\",\"level\":-90},{\"ssid\":\"E\",\"capabilities\":\"[ESS]\",\"level\":-91}]";
-            string output = Run("tap wifi_button\ngrant 102\ndump wifiNetworksContainer",
+            string output = Run("tap wifi_button\ngrant 102\ndump wifiview",
                 profile: Profile(p => System.Text.RegularExpressions.Regex.Replace(p, "\"networks\": \\[.*?\n    \\]", "\"networks\": " + networks,
                     System.Text.RegularExpressions.RegexOptions.Singleline)));
 
-            Assert.Equal(new[] { "Good signal, secured (WPA)", "Medium signal, secured (WPA)", "Medium signal, open", "Weak signal, secured (WEP)", "No signal, open" },
+            Assert.Contains("permissions 102: ", output);
+            Assert.Contains("#wifiCurrentNetwork \"Connected to HomeNet\"", output);
+            Assert.Equal(new[] { "Good signal, secured (WPA), connected", "Medium signal, secured (WPA)", "Medium signal, open", "Weak signal, secured (WEP)", "No signal, open" },
                 System.Array.ConvertAll(Lines(output, "signal,"), l => l.Split('"')[1]));
         }
 

@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 
@@ -12,16 +11,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
     public class PopupMenuItemControl : TextView
     {
         public int ItemId { get; private set; }
-
-        public PopupMenuItemControl(Context context) : base(context)
-        {
-            DrawViews();
-        }
-
-        public PopupMenuItemControl(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            DrawViews();
-        }
 
         public PopupMenuItemControl(Context context, int itemId, string title) : base(context)
         {

@@ -22,7 +22,6 @@ namespace StandIn
         public static string DataDir;
         public static TextWriter Out;
         public static Activity CurrentActivity;
-        public static bool LogEnabled;   // Android.Util.Log writes to Out when set
 
         private static readonly object printLock = new object();
         private static readonly object state = new object();
@@ -68,7 +67,7 @@ namespace StandIn
             Directory.CreateDirectory(DataDir);
             Out = output ?? Console.Out;
             CurrentActivity = null;
-            MainLooper = new Looper(Thread.CurrentThread);
+            MainLooper = new Looper();
             MainLooper.MakeCurrent();
             lock (state)
             {
@@ -92,7 +91,6 @@ namespace StandIn
         internal static string ManifestAttribute(string androidName) =>
             (string)manifest?.Attribute(XName.Get(androidName, "http://schemas.android.com/apk/res/android"));
 
-        internal static string LauncherActivityName => CurrentActivity?.GetType().FullName;
 
         // The app's types: the current activity's assembly.
         internal static IEnumerable<Type> AppTypes() =>

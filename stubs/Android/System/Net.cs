@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Content;
 
 namespace Android.Net
 {
@@ -69,8 +68,6 @@ namespace Android.Net.Wifi
 
     public class WifiManager : Java.Lang.Object
     {
-        public const string ScanResultsAvailableAction = "android.net.wifi.SCAN_RESULTS";
-
         internal WifiManager() { }
 
         private static StandIn.Profile.WifiSpec Wifi => StandIn.Device.Profile.Wifi ?? new StandIn.Profile.WifiSpec { Enabled = false };
@@ -88,12 +85,7 @@ namespace Android.Net.Wifi
         public WifiInfo ConnectionInfo =>
             new WifiInfo { SSID = Wifi.Enabled && Wifi.Networks.Any(n => n.Ssid == Wifi.Connected) ? "\"" + Wifi.Connected + "\"" : "<unknown ssid>" };
 
-        // A scan finishes asynchronously with the scan-results broadcast.
-        public bool StartScan()
-        {
-            if (!Wifi.Enabled) return false;
-            StandIn.Device.SendBroadcast(new Intent(ScanResultsAvailableAction).PutExtra("resultsUpdated", true));
-            return true;
-        }
+        // Plain stand-in: a scan's results are in ScanResults at once.
+        public bool StartScan() => Wifi.Enabled;
     }
 }

@@ -24,18 +24,16 @@ namespace Android.OS
         private readonly object sync = new object();
         private readonly List<Entry> queue = new List<Entry>();
         private bool quit;
-        internal Thread Thread { get; private set; }
 
         private sealed class Entry { public long Due; public Handler Owner; public object Key; public Action Run; }
 
-        internal Looper(Thread thread) { Thread = thread; }
+        internal Looper() { }
 
         public static Looper MainLooper => StandIn.Device.MainLooper;
         public static Looper MyLooper() => current;
 
         internal void MakeCurrent()
         {
-            Thread = Thread.CurrentThread;
             current = this;
             SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
         }
@@ -136,13 +134,6 @@ namespace Android.OS
         private readonly Looper looper;
         public LooperSynchronizationContext(Looper looper) { this.looper = looper; }
         public override void Post(SendOrPostCallback d, object state) => looper.Enqueue(null, null, () => d(state), 0);
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == looper.Thread) { d(state); return; }
-            using var done = new ManualResetEventSlim();
-            looper.Enqueue(null, null, () => { try { d(state); } finally { done.Set(); } }, 0);
-            done.Wait();
-        }
         public override SynchronizationContext CreateCopy() => this;
     }
 
@@ -181,7 +172,7 @@ namespace Android.OS
         {
             thread = new Thread(() =>
             {
-                looper = new Looper(Thread.CurrentThread);
+                looper = new Looper();
                 looper.MakeCurrent();
                 ready.Set();
                 looper.Loop();

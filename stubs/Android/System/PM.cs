@@ -29,17 +29,11 @@ namespace Android.Content.PM
         private static StandIn.Profile.PackageSpec Find(string packageName) =>
             StandIn.Device.Profile.Packages.FirstOrDefault(p => p.Package == packageName);
 
-        // Installed packages each have one launchable activity (MAIN/LAUNCHER); the launcher itself answers HOME.
+        // Installed packages each have one launchable activity (MAIN/LAUNCHER).
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
         {
             var list = new List<ResolveInfo>();
             if (intent.Action != Intent.ActionMain) return list;
-            var categories = intent.Categories ?? new List<string>();
-            if (categories.Contains(Intent.CategoryHome))
-            {
-                list.Add(new ResolveInfo(new ActivityInfo(StandIn.Device.PackageName, StandIn.Device.LauncherActivityName, null)));
-                return list;
-            }
             foreach (var p in StandIn.Device.Profile.Packages.ToList())
                 if (intent.Package == null || intent.Package == p.Package)
                     list.Add(new ResolveInfo(new ActivityInfo(p.Package, p.Package + ".MainActivity", p.Label)));

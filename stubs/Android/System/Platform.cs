@@ -236,14 +236,9 @@ namespace Android.Service.Notification
 
 namespace Android.Util
 {
-    // Writes nothing unless StandIn.Device.LogEnabled.
+    // Writes nothing: the device shows no log.
     public static class Log
     {
-        private static int Write(string level, string tag, string msg)
-        {
-            if (StandIn.Device.LogEnabled) StandIn.Device.Print("log " + level + "/" + tag + ": " + msg);
-            return 0;
-        }
-        public static int Debug(string tag, string msg) => Write("D", tag, msg);
+        public static int Debug(string tag, string msg) => 0;
     }
 }

@@ -55,20 +55,11 @@ namespace Android.Widget
         public virtual void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
-    // A .NET value where Java.Lang.Object is asked for.
-    internal class Boxed : Java.Lang.Object
-    {
-        internal object Value;
-        internal static Java.Lang.Object Of(object o) => o as Java.Lang.Object ?? new Boxed { Value = o };
-        public override string ToString() => Value?.ToString();
-    }
-
     public class ArrayAdapter : BaseAdapter, IFilterable
     {
         internal readonly List<object> items;
         readonly int resource, textViewResourceId;
         bool notifyOnChange = true;
-        Filter filter;
 
         internal ArrayAdapter(Context context, int resource, int textViewResourceId, IEnumerable<object> objects)
         {
@@ -92,28 +83,8 @@ namespace Android.Widget
             return view;
         }
 
-        // Items whose text, or one of its words, starts with the constraint.
-        public virtual Filter Filter => filter ??= new ArrayFilter(this);
-
-        class ArrayFilter : Filter
-        {
-            readonly ArrayAdapter adapter;
-            List<object> original;
-            public ArrayFilter(ArrayAdapter adapter) { this.adapter = adapter; }
-            protected override FilterResults PerformFiltering(Java.Lang.ICharSequence constraint)
-            {
-                original ??= adapter.items.ToList();
-                string c = constraint?.ToString().ToLowerInvariant() ?? "";
-                var list = original.Where(o => c.Length == 0 || (o?.ToString() ?? "").ToLowerInvariant().Split(' ').Prepend((o?.ToString() ?? "").ToLowerInvariant()).Any(w => w.StartsWith(c))).ToList();
-                return new FilterResults { Values = Boxed.Of(list), Count = list.Count };
-            }
-            protected override void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results)
-            {
-                adapter.items.Clear();
-                adapter.items.AddRange((List<object>)((Boxed)results.Values).Value);
-                adapter.NotifyDataSetChanged();
-            }
-        }
+        // Plain stand-in: no filter of its own; a filtering adapter gives its own.
+        public virtual Filter Filter => null;
     }
 
     public class ArrayAdapter<T> : ArrayAdapter

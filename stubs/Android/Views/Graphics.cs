@@ -18,20 +18,12 @@ namespace Android.Graphics
         public int ToArgb() => unchecked((int)argb);
         public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
 
-        static readonly Dictionary<string, uint> names = new Dictionary<string, uint> {
-            ["black"] = 0xFF000000, ["white"] = 0xFFFFFFFF, ["red"] = 0xFFFF0000, ["green"] = 0xFF00FF00,
-            ["blue"] = 0xFF0000FF, ["yellow"] = 0xFFFFFF00, ["cyan"] = 0xFF00FFFF, ["magenta"] = 0xFFFF00FF,
-            ["gray"] = 0xFF888888, ["grey"] = 0xFF888888, ["lightgray"] = 0xFFCCCCCC, ["darkgray"] = 0xFF444444,
-            ["transparent"] = 0x00000000,
-        };
-
-        // "#RRGGBB", "#AARRGGBB" or a colour name.
+        // "#RRGGBB" or "#AARRGGBB".
         public static Color ParseColor(string colorString)
         {
             if (colorString != null && colorString.StartsWith("#") && (colorString.Length == 7 || colorString.Length == 9)
                 && uint.TryParse(colorString.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v))
                 return new Color(unchecked((int)(colorString.Length == 7 ? v | 0xFF000000 : v)));
-            if (colorString != null && names.TryGetValue(colorString.ToLowerInvariant(), out uint n)) return new Color(unchecked((int)n));
             throw new ArgumentException("Unknown color: " + colorString);
         }
 

@@ -15,7 +15,7 @@ namespace StandIn
         public static Type AppResourceType;
         static Dictionary<int, (string type, string name)> byId;
         static Dictionary<(string, string), int> byName;
-        static List<(string[] quals, Dictionary<(string, string), string> values)> valueSets;
+        static Dictionary<(string, string), string> values;
         internal const string AndroidNs = "http://schemas.android.com/apk/res/android";
 
         static readonly Dictionary<string, string> javaNames = new Dictionary<string, string> {
@@ -27,7 +27,7 @@ namespace StandIn
             ["color/white"] = "#ffffffff",
         };
 
-        public static void Reset() { byId = null; byName = null; valueSets = null; }
+        public static void Reset() { byId = null; byName = null; values = null; }
 
         public static string NameOf(int id) { Load(); return byId.TryGetValue(id, out var e) ? e.name : null; }
         public static string TypeOf(int id) { Load(); return byId.TryGetValue(id, out var e) ? e.type : null; }
@@ -82,39 +82,11 @@ namespace StandIn
 
         internal static string ResDir => Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        // Folder qualifiers this device satisfies: language, rREGION, land/port, vNN; density and the rest are ignored.
-        static int Match(string[] quals)
-        {
-            var p = Device.Profile;
-            string[] loc = (p?.Locale ?? "en-US").Split('-', '_');
-            bool land = p != null && p.Screen.Width > p.Screen.Height;
-            foreach (var q in quals)
-            {
-                if (q.Length == 2 && q.All(char.IsLower)) { if (q != loc[0].ToLowerInvariant()) return -1; }
-                else if (q.Length == 3 && q[0] == 'r') { if (loc.Length < 2 || q.Substring(1) != loc[1].ToUpperInvariant()) return -1; }
-                else if (q == "land" || q == "port") { if ((q == "land") != land) return -1; }
-                else if (q.Length > 1 && q[0] == 'v' && int.TryParse(q.Substring(1), out int v)) { if (v > (p?.Sdk ?? 28)) return -1; }
-            }
-            return quals.Length;
-        }
-
-        // The best file for (type, name) in res/<type>[-qualifiers]/name.*
-        internal static string FindFile(string type, string name)
-        {
-            if (!Directory.Exists(ResDir)) return null;
-            return Directory.GetDirectories(ResDir)
-                .Select(d => (d, parts: Path.GetFileName(d).Split('-')))
-                .Where(x => x.parts[0] == type)
-                .Select(x => (x.d, score: Match(x.parts.Skip(1).ToArray())))
-                .Where(x => x.score >= 0).OrderByDescending(x => x.score)
-                .Select(x => Directory.GetFiles(x.d, name + ".*").FirstOrDefault())
-                .FirstOrDefault(f => f != null);
-        }
-
+        // The file res/<type>/name.* (src/Resources has no qualified folders).
         internal static string FileOf(int id)
         {
-            string type = TypeOf(id), name = NameOf(id);
-            return type == null ? null : FindFile(type, name);
+            string type = TypeOf(id), dir = Path.Combine(ResDir, type ?? "");
+            return type == null || !Directory.Exists(dir) ? null : Directory.GetFiles(dir, NameOf(id) + ".*").FirstOrDefault();
         }
 
         // Raw value text of a values resource (string, color, dimen, integer, bool, arrays as "\n"-joined), or null.
@@ -122,11 +94,7 @@ namespace StandIn
         {
             if (frameworkValues.TryGetValue(type.Replace("android:", "") + "/" + name, out var fw) && type.StartsWith("android:")) return fw;
             LoadValues();
-            var sets = valueSets.Select(s => (s.values, score: Match(s.quals)))
-                .Where(s => s.score >= 0).OrderByDescending(s => s.score);
-            foreach (var s in sets)
-                if (s.values.TryGetValue((type, name), out var v)) return v;
-            return null;
+            return values.TryGetValue((type, name), out var v) ? v : null;
         }
 
         internal static string RawValue(int id)
@@ -139,26 +107,22 @@ namespace StandIn
 
         static void LoadValues()
         {
-            if (valueSets != null) return;
-            var sets = new List<(string[], Dictionary<(string, string), string>)>();
-            if (Directory.Exists(ResDir))
-                foreach (var dir in Directory.GetDirectories(ResDir).Where(d => Path.GetFileName(d).Split('-')[0] == "values"))
-                {
-                    var values = new Dictionary<(string, string), string>();
-                    foreach (var file in Directory.GetFiles(dir, "*.xml"))
-                        foreach (var e in XDocument.Load(file).Root.Elements())
-                        {
-                            string name = (string)e.Attribute("name");
-                            if (name == null) continue;
-                            string kind = e.Name.LocalName;
-                            if (kind == "item") kind = (string)e.Attribute("type") ?? "item";
-                            if (kind.EndsWith("array")) { values[("array", name)] = string.Join("\n", e.Elements("item").Select(i => Unescape(i.Value))); continue; }
-                            if (kind == "declare-styleable" || kind == "style" || kind == "attr" || kind == "plurals") continue;
-                            values[(kind, name)] = kind == "string" ? Unescape(e.Value) : e.Value.Trim();
-                        }
-                    sets.Add((Path.GetFileName(dir).Split('-').Skip(1).ToArray(), values));
-                }
-            valueSets = sets;
+            if (values != null) return;
+            var found = new Dictionary<(string, string), string>();
+            string dir = Path.Combine(ResDir, "values");
+            if (Directory.Exists(dir))
+                foreach (var file in Directory.GetFiles(dir, "*.xml"))
+                    foreach (var e in XDocument.Load(file).Root.Elements())
+                    {
+                        string name = (string)e.Attribute("name");
+                        if (name == null) continue;
+                        string kind = e.Name.LocalName;
+                        if (kind == "item") kind = (string)e.Attribute("type") ?? "item";
+                        if (kind.EndsWith("array")) { found[("array", name)] = string.Join("\n", e.Elements("item").Select(i => Unescape(i.Value))); continue; }
+                        if (kind == "declare-styleable" || kind == "style" || kind == "attr" || kind == "plurals") continue;
+                        found[(kind, name)] = kind == "string" ? Unescape(e.Value) : e.Value.Trim();
+                    }
+            values = found;
         }
 
         static string Unescape(string s)
@@ -203,14 +167,7 @@ namespace StandIn
             string num = new string(value.TakeWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
             string unit = value.Substring(num.Length).Trim();
             float f = float.Parse(num, CultureInfo.InvariantCulture);
-            switch (unit)
-            {
-                case "dp": case "dip": case "sp": return f * density;
-                case "pt": return f * 160f * density / 72f;
-                case "in": return f * 160f * density;
-                case "mm": return f * 160f * density / 25.4f;
-                default: return f;
-            }
+            return unit == "dp" || unit == "dip" || unit == "sp" ? f * density : f;
         }
 
         internal static int Integer(string value) => int.Parse(Resolve(value) ?? "0", CultureInfo.InvariantCulture);

@@ -12,20 +12,14 @@ namespace StandIn
 {
     public static class Screen
     {
-        static View decor;
         static bool drawing;
         public static List<PopupWindow> Popups = new List<PopupWindow>();
 
         // The current activity's content root, screen sized.
-        public static View Decor
-        {
-            get => (Device.CurrentActivity as Android.App.Activity)?.ContentRoot ?? decor;
-            set => decor = value;
-        }
+        public static View Decor => (Device.CurrentActivity as Android.App.Activity)?.ContentRoot;
 
         public static void Reset()
         {
-            decor = null;
             drawing = false;
             Popups = new List<PopupWindow>();
             Android.Content.Res.Resources.Reset();
@@ -134,6 +128,7 @@ namespace StandIn
         public static void Tap(View v)
         {
             v = Listener(v);
+            if (!v.Enabled) return;
             if (!v.HasTouchListener) { v.PerformClick(); return; }
             var (x, y) = Centre(v);
             Send(v, MotionEventActions.Down, x, y);
@@ -143,6 +138,7 @@ namespace StandIn
         public static void LongTap(View v)
         {
             v = Listener(v);
+            if (!v.Enabled) return;
             if (!v.HasTouchListener) { v.PerformLongClick(); return; }
             var (x, y) = Centre(v);
             Send(v, MotionEventActions.Down, x, y);
@@ -180,6 +176,7 @@ namespace StandIn
         public static void Check(View v, bool on)
         {
             var cb = Find<CompoundButton>(v);
+            if (!cb.Enabled) return;
             if (cb.Checked != on) cb.PerformClick();
             if (cb.Checked != on) throw new InvalidOperationException($"{cb.GetType().Name} cannot be turned {(on ? "on" : "off")} by a tap");
         }

@@ -19,7 +19,6 @@ namespace Android.Support.V4.View
         readonly SortedDictionary<int, Java.Lang.Object> items = new SortedDictionary<int, Java.Lang.Object>();
         readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
 
-        public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         const int OffscreenPageLimit = 1;
@@ -125,9 +124,9 @@ namespace Android.Support.V4.View
             AddView(current, new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent));
         }
 
-        // Plain stand-in: the current item's title, asked of the adapter even before it has a page.
+        // The current item's title; empty while the adapter has no page.
         internal void Update(ViewPager pager) =>
-            current.Text = pager.Adapter == null ? "" : pager.Adapter.GetPageTitle(pager.CurrentItem) ?? "";
+            current.Text = pager.Adapter == null || pager.CurrentItem >= pager.Adapter.Count ? "" : pager.Adapter.GetPageTitle(pager.CurrentItem) ?? "";
     }
 
     public class PagerTabStrip : PagerTitleStrip
