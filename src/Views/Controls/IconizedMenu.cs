@@ -96,11 +96,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
         private void Item_Click(object sender, EventArgs e)
         {
             var item = (PopupMenuItemControl)sender;
-            if (!item.Enabled)
-            {
-                return;
-            }
-
             DismissMenu();
             MenuItemClicked?.Invoke(item, new MenuItemClickedEventArgs(item.ItemId));
         }

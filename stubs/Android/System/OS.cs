@@ -134,7 +134,6 @@ namespace Android.OS
         private readonly Looper looper;
         public LooperSynchronizationContext(Looper looper) { this.looper = looper; }
         public override void Post(SendOrPostCallback d, object state) => looper.Enqueue(null, null, () => d(state), 0);
-        public override SynchronizationContext CreateCopy() => this;
     }
 
     public class Handler : Java.Lang.Object
