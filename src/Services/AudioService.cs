@@ -29,7 +29,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
         }
 
         /// <summary>
-        /// Lists every AudioType except Media and VoiceCall when the device has no cell service;
+        /// Lists every AudioType except VoiceCall when the device has no cell service;
         /// the order follows the enum's declared values.
         /// </summary>
         public List<AudioType> GetAudioTypes()
@@ -40,7 +40,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
 
             foreach (AudioType type in list)
             {
-                if (!hasCellService && (type == AudioType.Media || type == AudioType.VoiceCall))
+                if (!hasCellService && type == AudioType.VoiceCall)
                     continue;
                 audioTypes.Add(type);
             }

@@ -126,12 +126,13 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
 
         internal bool CheckDontDisurbPermission(int permisisonRequestId)
         {
-            if (Build.VERSION.SdkInt < BuildVersionCodes.M || mainActivity.CheckSelfPermission(Manifest.Permission.AccessNotificationPolicy) == Permission.Granted)
+            // Policy access is given in the system settings, not by a permission request.
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M || ((Android.App.NotificationManager)mainActivity.GetSystemService(Context.NotificationService)).IsNotificationPolicyAccessGranted)
             {
                 return true;
             }
 
-            mainActivity.RequestPermissions(AccessNotificatonPermissions, permisisonRequestId);
+            mainActivity.StartActivity(new Intent(Settings.ActionNotificationPolicyAccessSettings));
             return false;
         }
 

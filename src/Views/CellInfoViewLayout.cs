@@ -83,12 +83,17 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             }
             else
             {
+                // Leaving airplane mode shows the button's own label until a reading arrives.
+                if (signalStengthButton.Latched)
+                {
+                    signalStengthButton.ButtonText = mainActivity.GetString(Resource.String.view_cell_signal);
+                }
                 signalStengthButton.Latched = false;
                 signalStengthButton.ButtonIcon = "{ion_connection_bars #FFFFFF}";
 
                 var signalStrengths = telephoneService.GetSignalStrength(out var newSignalInfoReceived);
 
-                // With no reading, the button keeps its previous text.
+                // With no reading, the button keeps its previous reading or label.
                 if (signalStrengths != null && signalStrengths.Count > 0)
                 {
                     // Only the first reported signal supplies the ASU level and dBm values.

@@ -394,7 +394,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
                         this.viewPages[oldDesktopId].RemoveView(desktopAppView);
                     }
 
-                    this.GetOrCreatePage(newDesktopId).AddView(desktopAppView);
+                    this.GetOrCreatePage(desktopApp.DesktopId).AddView(desktopAppView);
 
                     desktopAppView.DesktopId = desktopApp.DesktopId;
                     desktopAppView.GridX = desktopApp.GridX;

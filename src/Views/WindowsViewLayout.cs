@@ -56,7 +56,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
             // The previous location and corners are captured before anything moves, so the
             // compress/expand button can later return to them. They are overwritten on every real
-            // change, including the FreeFlow step inside ReOrientWindow.
+            // change; ReOrientWindow puts them back after its FreeFlow step.
             this.oldLocation = this.Location;
 
             this.windowLocation = value;
@@ -160,12 +160,15 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         /// <summary>
         /// Re-applies the current snap against the desktop size as it is now, for example after a
         /// rotation. For FreeFlow both calls are no-ops because the location does not change.
+        /// The location and corners saved for the compress/expand button are kept.
         /// </summary>
         public void ReOrientWindow()
         {
             var oldLocation = this.Location;
+            var saved = (this.oldLocation, this.oldStartPosition, this.oldEndPosition);
             this.SetLocation(WindowLocation.FreeFlow);
             this.SetLocation(oldLocation);
+            (this.oldLocation, this.oldStartPosition, this.oldEndPosition) = saved;
         }
 
         /// <summary>
@@ -433,6 +436,8 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
         private async Task OnCloseButtonClick(MainActivity mainActivity, View button, int? currentViewId)
         {
+            this.mainActivity.LauncherSettings.TransparencyChanged -= this.WinXSettingsChangedAsync;
+            this.mainActivity.LauncherSettings.ThemeColorChanged -= this.WinXSettingsChangedAsync;
             this.childView.Visibility = ViewStates.Gone;
             // The child is hidden before the window manager removes this frame.
             this.mainActivity.WindowsManager.RemoveView(this);

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 using static Launcher.Tests.DeviceRun;
@@ -116,6 +117,13 @@ namespace Launcher.Tests
             // Page 1 is full, so Maps cannot move back.
             Assert.Contains("toast: This is already the first desktop.", output);
 
+            // Moved on to a full page 2, Chrome goes on to page 3 and can be removed from there.
+            output = Run(Add("Messaging") + string.Concat(new[] { "Calculator", "Camera" }.Select(l => $"wait 1500\nlongtap text:{l}\ntap IncrementDesktop\nhome\nhome\n"))
+                + "wait 1500\nlongtap text:Chrome\ntap IncrementDesktop\n" + Add("Chrome") + "dump viewPager\nwait 1500\nlongtap text:Chrome\ntap RemoveContextMenuItem", data);
+            pager = output.Substring(output.LastIndexOf("LauncherViewPager"));
+            Assert.Contains("\"Desktop 3\"", pager);
+            Assert.Equal(new[] { "DesktopAppControl 0,0 120x120" }, Lines(pager, "DesktopAppControl"));
+
             // Three columns and three apps in a row, then two: the third is clamped to column 1, onto
             // Camera; the next start finds it a free cell.
             data = NewDataDir();
@@ -123,6 +131,12 @@ namespace Launcher.Tests
                 + OpenPersonalize + "seek gridXCellCountBar 0\ntap window_close\ndump viewPager", data);
             Assert.Equal(new[] { "0,0", "540,0", "540,0" }, Lines(output, "DesktopAppControl").Select(l => l.Split(' ')[1]));
             Assert.Equal(new[] { "0,0", "540,0", "0,336" }, Lines(Run("dump viewPager", data), "DesktopAppControl").Select(l => l.Split(' ')[1]));
+
+            // A stored tile beyond the columns is clamped to the last one and keeps its row.
+            data = NewDataDir();
+            File.WriteAllText(Path.Combine(data, "MainActivity.json"), "{\"SavedToLocalStorage\": \"True\", \"desktopApps\": [\"{\\\"GridX\\\":6,\\\"GridY\\\":2,\\\"SpanX\\\":1,\\\"SpanY\\\":1,\\\"PackageName\\\":\\\"com.android.chrome\\\"}\"]}");
+            Run("", data);
+            Assert.Equal(new[] { "DesktopAppControl 810,672 120x120" }, Lines(Run("dump viewPager", data), "DesktopAppControl"));
         }
 
         [Fact]

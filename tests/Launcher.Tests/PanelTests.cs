@@ -77,23 +77,24 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void VolumePanelSetsStreamVolumesAndSendsRingerChangesWithoutPolicyAccessToSettings()
+        public void VolumePanelSetsStreamVolumesAndOpensThePolicySettingsWithoutPolicyAccess()
         {
             string policy = Profile(p => p.Replace("\"notificationPolicyAccess\": false", "\"notificationPolicyAccess\": true"));
-            string output = Run("tap volume_button\ngrant 106\ngrant 105\nseek text:Ringer 2\nseek text:Media 9\n"
+            string output = Run("tap volume_button\ngrant 106\nseek text:Ringer 2\nseek text:Media 9\n"
                 + "tap volume_button\ntap volume_button\ndump volumeControlsContainer", profile: policy);
             Assert.Contains("permissions 106: ", output);
-            Assert.Contains("permissions 105: android.permission.ACCESS_NOTIFICATION_POLICY", output);
             Assert.Equal(new[] { "Ringer", "Voice call", "Media", "Notifications", "System" }, System.Array.ConvertAll(Lines(output, "#volumeLabel"), l => l.Split('"')[1]));
             Assert.Equal(new[] { "2/7", "3/5", "9/15", "4/7", "3/7" }, System.Array.ConvertAll(Lines(output, "#volumeBar"), l => l.Split('=')[1].Split(' ')[0]));
 
-            output = Run("tap volume_button\ngrant 106\ngrant 105\nseek text:Notifications 1\ntap volume_button\ntap volume_button\ndump volumeControlsContainer");
+            // Without policy access the panel stays closed and the policy settings open.
+            output = Run("tap volume_button\ngrant 106\ndump layout_main");
             Assert.Contains("activity: android.settings.NOTIFICATION_POLICY_ACCESS_SETTINGS", output);
-            Assert.Equal("4/7", Lines(output, "#volumeBar")[3].Split('=')[1].Split(' ')[0]);
+            Assert.DoesNotContain("#volumeControlsContainer", output);
 
-            // Without a registered cell there is no media or voice call stream.
-            output = Run("tap volume_button\ngrant 106\ngrant 105\ndump volumeControlsContainer", profile: Profile(p => p.Replace("\"registered\": true", "\"registered\": false")));
-            Assert.Equal(new[] { "Ringer", "Notifications", "System" }, System.Array.ConvertAll(Lines(output, "#volumeLabel"), l => l.Split('"')[1]));
+            // Without a registered cell there is no voice call stream.
+            output = Run("tap volume_button\ngrant 106\ndump volumeControlsContainer", profile: Profile(p => p.Replace("\"registered\": true", "\"registered\": false")
+                .Replace("\"notificationPolicyAccess\": false", "\"notificationPolicyAccess\": true")));
+            Assert.Equal(new[] { "Ringer", "Media", "Notifications", "System" }, System.Array.ConvertAll(Lines(output, "#volumeLabel"), l => l.Split('"')[1]));
         }
 
         [Fact]

@@ -50,19 +50,15 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void SystemAlertsToastPlayASoundAndReachTheVolumePanel()
+        public void SystemAlertsToastAndPlayASound()
         {
-            // Without policy access the ringer keeps volume 4 while its bar shows 1; the broadcast refreshes the bar.
             string output = Run("broadcast android.intent.action.BATTERY_LOW\nbroadcast android.intent.action.ACTION_POWER_CONNECTED\n"
-                + "broadcast android.intent.action.ACTION_POWER_DISCONNECTED\ntap volume_button\ngrant 106\ngrant 105\n"
-                + "seek text:Ringer 1\ndump volumeControlsContainer\nbroadcast android.media.VOLUME_CHANGED_ACTION\ndump volumeControlsContainer");
+                + "broadcast android.intent.action.ACTION_POWER_DISCONNECTED");
 
             Assert.Contains("sound: ", output);
             Assert.Contains("toast: Battery is low.", output);
             Assert.Contains("toast: Device is charging.", output);
             Assert.Contains("toast: Power is disconnected.", output);
-            string[] bars = Lines(output, "SeekBar");
-            Assert.Equal(new[] { "SeekBar #volumeBar progress=1/7 0,0 0x0", "SeekBar #volumeBar progress=4/7 0,0 0x0" }, new[] { bars[0], bars[5] });
         }
 
         [Fact]

@@ -49,10 +49,12 @@ namespace Launcher.Tests
             string output = Run(OpenPersonalize + "tap window_options\ntap popup_menu_bring_to_right\n"
                 + "touch window_title_bar 800 50 700 150\ndump\ntouch window_title_bar 800 900 700 1000\ndump\n"
                 + "touch window_title_bar 990 900 1040 900\ndump\ntouch window_title_bar 700 1866 700 1500\ndump\n"
-                + "touch window_title_bar 450 1000 300 1000\ndump\ntap window_full_screen\ntouch window_title_bar 500 20 100 20\ndump");
+                + "touch window_title_bar 450 1000 300 1000\ndump\ntap window_full_screen\nrotate\ntap window_full_screen\ndump\n"
+                + "rotate\ntap window_full_screen\ntouch window_title_bar 500 20 100 20\ndump");
 
             // The first Move of a drag only records the cursor, so the window follows 9 of 10 steps.
-            Assert.Equal(new[] { "450,90 540x1776", "450,90 540x1776", "450,90 590x1776", "450,90 590x1410", "300,90 740x1410", "0,0 1080x1776" },
+            // Leaving full screen after a rotation restores the window as it was.
+            Assert.Equal(new[] { "450,90 540x1776", "450,90 540x1776", "450,90 590x1776", "450,90 590x1410", "300,90 740x1410", "300,90 740x1410", "0,0 1080x1776" },
                 Windows(output));
         }
 
@@ -116,6 +118,10 @@ namespace Launcher.Tests
 
             File.WriteAllText(Path.Combine(data, "MainActivity.json"), "{\"settings\": \"{not json\"}");
             Assert.Contains("\"Columns: 4\"", Run(OpenPersonalize + "dump", data));
+
+            // A desktop colour beyond the list shows the first; choosing colour keeps it.
+            File.WriteAllText(Path.Combine(data, "MainActivity.json"), "{\"settings\": \"{\\\"DesktopColor\\\":9,\\\"DesktopBackgroundType\\\":1}\"}");
+            Assert.Contains("DesktopView #desktop_layout bg=#FF0063B1", Run(OpenPersonalize + "check radioColor on\ndump desktop_layout", data));
         }
 
         [Fact]

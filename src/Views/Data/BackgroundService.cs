@@ -42,6 +42,12 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Data
             this.serviceHandler = new ServiceHandler(looper);
         }
 
+        public override void OnDestroy()
+        {
+            // Ends the worker thread started in OnCreate.
+            this.looper.Quit();
+        }
+
         class ServiceHandler : Handler
         {
             public ServiceHandler(Looper looper) : base(looper)
