@@ -93,7 +93,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
                 var signalStrengths = telephoneService.GetSignalStrength(out var newSignalInfoReceived);
 
-                // With no reading, the button keeps its previous reading or label.
+                // With no reading, the button keeps its previous text.
                 if (signalStrengths != null && signalStrengths.Count > 0)
                 {
                     // Only the first reported signal supplies the ASU level and dBm values.

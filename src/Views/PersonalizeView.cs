@@ -408,7 +408,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
                 // A non-null event means the user clicked. Only then is the background type saved.
                 // If no desktop colour matched the stored setting in PopulateColors,
-                // selectedDesktopColorView is null at this point and the stored colour is kept.
+                // selectedDesktopColorView is null at this point.
                 if (e != null)
                 {
                     settings.SetBackgroundColor(selectedDesktopColorView?.ThemeColor.Id ?? settings.DesktopColor);

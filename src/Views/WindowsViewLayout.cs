@@ -56,7 +56,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
             // The previous location and corners are captured before anything moves, so the
             // compress/expand button can later return to them. They are overwritten on every real
-            // change; ReOrientWindow puts them back after its FreeFlow step.
+            // change, including the FreeFlow step inside ReOrientWindow.
             this.oldLocation = this.Location;
 
             this.windowLocation = value;

@@ -193,8 +193,8 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
             {
                 DesktopId = desktopApp.DesktopId;
                 // Grid values are assigned after DesktopId and depend on DesktopViewReference
-                // being set, because the setters read the cell size from it. The stored row and
-                // spans are taken first, so a clamped column is saved together with them.
+                // being set, because the setters read the cell size from it.
+                // The stored row and spans are taken first, so a clamped column is saved with them.
                 gridY = desktopApp.GridY;
                 spanX = desktopApp.SpanX;
                 spanY = desktopApp.SpanY;
