@@ -61,21 +61,20 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
         /// <summary>
         /// The zero-length delay only gives the handler the async Task shape that
-        /// ConfigureAsyncButtonHandlers takes. The cast below requires this view to live inside a
-        /// MainActivity.
+        /// ConfigureAsyncButtonHandlers takes.
         /// </summary>
         private async Task OnBrightnessButtonClicked(MainActivity mainActivity, View button, int? currentViewId)
         {
             await Task.Delay(0);
             Intent intent = new Intent(Android.Provider.Settings.ActionDisplaySettings);
-            ((MainActivity)this.Context).StartActivityForResult(intent, 0);
+            mainActivity.StartActivityForResult(intent, 0);
         }
 
         private async Task OnPowerSaverButtonClicked(MainActivity mainActivity, View button, int? currentViewId)
         {
             await Task.Delay(0);
             Intent intent = new Intent(Android.Provider.Settings.ActionBatterySaverSettings);
-            ((MainActivity)this.Context).StartActivityForResult(intent, 0);
+            mainActivity.StartActivityForResult(intent, 0);
         }
 
         public static bool IsPowerSaverOn()

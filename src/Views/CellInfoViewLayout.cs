@@ -65,7 +65,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             }
             // The wifi service is borrowed from the wifi tile rather than created here, so that
             // view must exist in the activity and have built its service before this runs.
-            wifiService = ((Activity)mainActivity).FindViewById<WifiViewLayout>(Resource.Id.wifiview).WifiService;
+            wifiService = mainActivity.FindViewById<WifiViewLayout>(Resource.Id.wifiview).WifiService;
         }
 
         protected override async Task<bool> RecurringPopulationWorkAsync()

@@ -302,7 +302,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
         private void ConfigureWallpaperButton_Click(object sender, EventArgs e)
         {
-            ((Activity)(MainActivity)Context).StartActivityForResult(new Intent(Android.Provider.Settings.ActionSettings), 0);
+            MainActivity.StartActivityForResult(new Intent(Android.Provider.Settings.ActionSettings), 0);
         }
 
         private void LockPinningAppsSwitch_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)

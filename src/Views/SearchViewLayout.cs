@@ -58,8 +58,8 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             mainActivity.AppService.AppsRemovedOrAdded += AppService_AppsRemovedOrAdded;
             this.searchWebLink = FindViewById<CompoundButtonControl>(Resource.Id.webSearch);
             this.searchAppStore = FindViewById<CompoundButtonControl>(Resource.Id.appStoreSearch);
-            this.searchWebLink.ConfigureAsyncButtonHandlers((MainActivity)this.Context, SearchWeb, this.OnSearchButtonClick);
-            this.searchAppStore.ConfigureAsyncButtonHandlers((MainActivity)this.Context, SearchAppStore, this.OnSearchButtonClick);
+            this.searchWebLink.ConfigureAsyncButtonHandlers(mainActivity, SearchWeb, this.OnSearchButtonClick);
+            this.searchAppStore.ConfigureAsyncButtonHandlers(mainActivity, SearchAppStore, this.OnSearchButtonClick);
 
             searchTextView = FindViewById<SearchView>(Resource.Id.searchText);
             searchTextView.SetOnQueryTextListener(this);

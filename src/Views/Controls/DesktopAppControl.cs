@@ -495,7 +495,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
             Utilities.UpdateDynamicViewsVisibility(mainActivity, true);
             if (AppType == Utility.AppType.DesktopApp || AppType == Utility.AppType.PinnedApp)
             {
-                ((View)this).PlaySoundEffect(SoundEffects.Click);
+                PlaySoundEffect(SoundEffects.Click);
                 base.OnClick(v);
             }
             else if (AppType == Utility.AppType.Widget)
@@ -508,7 +508,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
         {
             Utilities.UpdateDynamicViewsVisibility(mainActivity, true);
             CanAppBeMovedWithTouch = true;
-            ((View)this).PlaySoundEffect(SoundEffects.Click);
+            PlaySoundEffect(SoundEffects.Click);
             menu = new IconizedMenu(mainActivity, v);
             menu.MenuItemClicked += OnMenuItemClick;
             isMoving = false;
