@@ -108,7 +108,7 @@ namespace Com.TalmeRex.Launcher.Windows10 {
                 try {
                     StartService(new Intent(this, typeof(LauncherNotificationListenerService)));
                 }
-                catch (Exception e) {
+                catch (Exception) {
                 }
             }
 

@@ -193,8 +193,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
             // Locate the correct peg
             WindowPegControl peg = windowsViewLayout.PegView;
             pegToWindowDictionary.Remove(peg);
-            // Read before the peg leaves the tray, while it still has a measured width.
-            int pegWidth = peg.Width;
 
             // Remove peg from pegs tray
             windowPegsTray.RemoveView(peg);

@@ -50,7 +50,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         public override void Initialize()
         {
             base.Initialize();
-            TextView batteryView = FindViewById<TextView>(Resource.Id.batteryPercentIcon);
             this.batteryPercentView = FindViewById<TextView>(Resource.Id.batteryPercent);
             this.chargingView = FindViewById<TextView>(Resource.Id.chargingStatus);
             this.powerSaverButton = FindViewById<CompoundButtonControl>(Resource.Id.powerSaverButton);
@@ -86,10 +85,9 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         {
             IconTextView batteryIcon = FindViewById<IconTextView>(Resource.Id.batteryPercentIcon);
             IconTextView powerSaverIcon = FindViewById<IconTextView>(Resource.Id.powerSaverIcon);
-            BatteryViewLayout layout = mainActivity.FindViewById<BatteryViewLayout>(Resource.Id.batteryViewLayout);
             // Full counts as charging for the icon, so a plugged-in, fully charged device keeps
             // the charging glyph.
-            batteryIcon.Text = Utilities.GetIconTextForBatteryPercent(layout.BatteryCharge, Battery.State == BatteryState.Charging || Battery.State == BatteryState.Full);
+            batteryIcon.Text = Utilities.GetIconTextForBatteryPercent(BatteryCharge, Battery.State == BatteryState.Charging || Battery.State == BatteryState.Full);
             // Gone rather than Invisible, so the hidden icon takes no space.
             powerSaverIcon.Visibility = IsPowerSaverOn() ? ViewStates.Visible : ViewStates.Gone;
         }

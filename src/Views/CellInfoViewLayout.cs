@@ -91,7 +91,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
                 signalStengthButton.Latched = false;
                 signalStengthButton.ButtonIcon = "{ion_connection_bars #FFFFFF}";
 
-                var signalStrengths = telephoneService.GetSignalStrength(out var newSignalInfoReceived);
+                var signalStrengths = telephoneService.GetSignalStrength(out _);
 
                 // With no reading, the button keeps its previous text.
                 if (signalStrengths != null && signalStrengths.Count > 0)

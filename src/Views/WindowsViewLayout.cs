@@ -284,8 +284,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
                 // example, a cursor moving from (300,50) to (320,60) shifts a window at (100,40)
                 // to (120,50).
                 case TouchLocation.Top:
-                    var oldX = newX;
-                    var oldY = newY;
                     if (this.oldCurserX.HasValue && this.oldCurserY.HasValue)
                     {
                         var x = (newX - this.oldCurserX.Value) + this.StartPosition.X;
@@ -296,8 +294,8 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
                         this.TrySetPosition(new Point(x, y), new Point(x + base.Width, y + base.Height));
                     }
 
-                    this.oldCurserX = oldX;
-                    this.oldCurserY = oldY;
+                    this.oldCurserX = newX;
+                    this.oldCurserY = newY;
 
                     break;
                 // Edge drags move a single side to the raw cursor coordinate and leave the

@@ -263,8 +263,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
                 case Resource.Id.IncrementDesktop:
                     // Moving forward is only allowed when the desktop view accepts it; otherwise
                     // the user is told the desktop is too full.
-                    var dThreshold = DesktopViewReference.ValidateMoveAndIncrementDesktopCount(DesktopId);
-                    if (dThreshold)
+                    if (DesktopViewReference.ValidateMoveAndIncrementDesktopCount(DesktopId))
                     {
                         TryChangingDesktopId(DesktopId + 1, true, true);
                     }
