@@ -104,7 +104,7 @@ namespace Com.TalmeRex.Launcher.Windows10 {
             PermissionsManager.RequestAllNeededPermissions();
             // The notification listener service is only started on API 19 and above; a failure to
             // start it is ignored so the launcher still opens.
-            if ((int) Build.VERSION.SdkInt >= 19) {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat) {
                 try {
                     StartService(new Intent(this, typeof(LauncherNotificationListenerService)));
                 }

@@ -89,7 +89,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
         private void DrawViews(Context context)
         {
-            ((LayoutInflater)(context.GetSystemService("layout_inflater"))).Inflate(Resource.Layout.personailze_view_layout, this);
+            ((LayoutInflater)context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.personailze_view_layout, this);
 
             // The view fills its parent and stacks the inflated content vertically on a white
             // background.

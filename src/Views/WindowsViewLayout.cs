@@ -6,6 +6,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using Com.TalmeRex.Launcher.Windows10.Services;
 using Com.TalmeRex.Launcher.Windows10.Utility;
 using Com.TalmeRex.Launcher.Windows10.Views.Controls;
 using Com.TalmeRex.Launcher.Windows10.Views.Data.Settings;
@@ -379,11 +380,11 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             {
                 switch (childViewType)
                 {
-                    case "WinXLauncher.Personalize.Window":
+                    case WindowsManager.PersonalizeWindow:
                         var personalizeView = new PersonalizeView(this.mainActivity);
                         this.ConfigureChildView(personalizeView, this.mainActivity.GetString(Resource.String.personalize), "{md_phonelink_setup #FF2800}");
                         break;
-                    case "WinXLauncher.HelpPage.Window":
+                    case WindowsManager.HelpPageWindow:
                         var helpPageView = new HelpPageView(this.mainActivity);
                         this.ConfigureChildView(helpPageView, this.mainActivity.GetString(Resource.String.help_title), "{md_help #FF2800}");
                         break;

@@ -80,10 +80,10 @@ namespace Com.TalmeRex.Launcher.Windows10.Views.Controls
         }
 
         /// <summary>
-        /// The default -1 equals MATCH_PARENT; LayoutParameters must already be set, e.g. by the
-        /// parent, or this throws, and reassigning triggers a new layout.
+        /// LayoutParameters must already be set, e.g. by the parent, or this throws, and
+        /// reassigning triggers a new layout.
         /// </summary>
-        public void SetWidth(int width = -1)
+        public void SetWidth(int width = ViewGroup.LayoutParams.MatchParent)
         {
             var currentLayoutParameters = LayoutParameters;
             currentLayoutParameters.Width = width;

@@ -213,7 +213,7 @@ namespace Android.OS
             Map.TryGetValue(key, out var v) ? v is long l ? l : v is int i ? i : defaultValue : defaultValue;
     }
 
-    public enum BuildVersionCodes { M = 23 }
+    public enum BuildVersionCodes { Kitkat = 19, M = 23 }
 
     public static class Build
     {
