@@ -118,7 +118,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             this.mainActivity.LauncherSettings.CellsCountChanged += this.LauncherSettings_CellsCountChanged;
             this.mainActivity.DoubleClickOnHomeButton += this.MainActivity_DoubleClickOnHomeButton;
             this.mainActivity.LauncherSettings.DesktopAppSizeChanged += LauncherSettings_DesktopAppSizeChanged;
-            this.mainActivity.LauncherSettings.DarkAppLabelsSettingChanged += LauncherSettings_BorderAroundAppLabelsSettingChanged;
+            this.mainActivity.LauncherSettings.DarkAppLabelsSettingChanged += LauncherSettings_DarkAppLabelsSettingChanged;
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             foundApp.StartAnimation(animation);
         }
 
-        private async Task LauncherSettings_BorderAroundAppLabelsSettingChanged(object sender, System.EventArgs e)
+        private async Task LauncherSettings_DarkAppLabelsSettingChanged(object sender, System.EventArgs e)
         {
             bool darkLabels = this.mainActivity.LauncherSettings.DarkAppLabels;
             foreach (DesktopAppControl appView in this.packageNameToAppViewDictionary.Values)
@@ -585,11 +585,11 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
 
             foreach (var point in adjacentList)
             {
-                var isCellTakenByApp = this.packageNameToAppViewDictionary.Values
+                var appTakingCell = this.packageNameToAppViewDictionary.Values
                         .Where(t => this.IsCellTakenByApp(t, point.X, point.Y, appView.DesktopId))
                         .FirstOrDefault();
 
-                if (isCellTakenByApp == null || isCellTakenByApp == appView)
+                if (appTakingCell == null || appTakingCell == appView)
                 {
                     // empty cell is for us
                     appView.GridX = point.X;

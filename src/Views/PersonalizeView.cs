@@ -183,7 +183,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             // The switch shows "shown" while the setting stores "hidden", so the value is inverted
             // both here and in the handler.
             desktopTitleSwitch.Checked = !settings.HideDesktopTitleBar;
-            desktopTitleSwitch.CheckedChange += DesktopTitleCheckBox_CheckedChange;
+            desktopTitleSwitch.CheckedChange += DesktopTitleSwitch_CheckedChange;
 
             lockPinningAppsSwitch = FindViewById<Switch>(Resource.Id.lockPinningAppsSwitch);
             lockPinningAppsSwitch.Checked = settings.LockPinningApps;
@@ -328,7 +328,7 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
             SetGridYCellCount(cellCount);
         }
 
-        private void DesktopTitleCheckBox_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+        private void DesktopTitleSwitch_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
             settings.UpdateHideDesktopTitleBarSetting(!desktopTitleSwitch.Checked);
         }

@@ -177,8 +177,8 @@ namespace Com.TalmeRex.Launcher.Windows10.Views
         void LoadListView()
         {
             listView = FindViewById<ListView>(Resource.Id.listView);
-            List<App> myHealthViews = appService.GetAllInstalledApps();
-            AppsFilterableAdapter filterableCustomAdapter = new AppsFilterableAdapter(mainActivity, Resource.Layout.AppItemViewStartView, myHealthViews);
+            List<App> installedApps = appService.GetAllInstalledApps();
+            AppsFilterableAdapter filterableCustomAdapter = new AppsFilterableAdapter(mainActivity, Resource.Layout.AppItemViewStartView, installedApps);
             listView.Adapter = filterableCustomAdapter;
         }
 
