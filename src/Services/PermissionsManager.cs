@@ -36,10 +36,6 @@ namespace Com.TalmeRex.Launcher.Windows10.Services
             Manifest.Permission.ReadExternalStorage,
             Manifest.Permission.WriteExternalStorage
         };
-        readonly string[] AccessNotificatonPermissions =
-        {
-            Manifest.Permission.AccessNotificationPolicy
-        };
 
         readonly string[] AllPermissions =
         {
